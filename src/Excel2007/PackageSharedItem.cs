@@ -1,0 +1,43 @@
+using System.Collections.Generic;
+using System.Xml;
+using MSOffice.Word2007;
+
+namespace MSOffice.Excel2007
+{
+    /// <summary>
+    /// Uses the "w" prefix, so NsMgr must map it before BuildSi is called.
+    /// </summary>
+    class PackageSharedItem
+    {
+        public List<PackageRun> RunList = new List<PackageRun>();
+        private PackageRun run;
+        public bool BuildSi(XmlNode SiNode, ref XmlNamespaceManager NsMgr)
+        {
+            XmlNodeList pList = SiNode.SelectNodes("w:r", NsMgr);
+            if (pList.Count > 0)
+            {
+                foreach (XmlNode n in pList)
+                {
+                    run = new PackageRun(NsMgr);
+                    if (run.BuildRun(n))
+                        RunList.Add(run);
+                }
+            }
+            else
+            {
+                // With no w:r children, a single run is added only when a w:t element exists, and
+                // BuildRun is never called for it.
+                run = new PackageRun(NsMgr);
+                XmlNode sNode = SiNode.SelectSingleNode("w:t", NsMgr);
+                if (sNode != null)
+                {
+                    if (sNode.NodeType == XmlNodeType.Element)
+                        RunList.Add(run);
+                }
+            }
+
+            // Always true, even when no run was added.
+            return true;
+        }
+    }
+}

@@ -1,0 +1,257 @@
+using System;
+using System.Text;
+using System.IO;
+using System.Diagnostics;
+
+namespace MSOffice
+{
+	// ofc.exe‚ğŽg‚Á‚Ä
+	// Word,Excel,PowerPoint ŒQ‚ğ¬—ûŒ`Ž®‚É•ÏŠ·‚·‚éŽ–‚ªoŽè‚é
+	public class OfcManager
+	{
+		string ofcDirPath = String.Empty;
+		string ofcAppName = "ofc.exe";
+		string ofcIniName = "ofc.ini";
+		string ofcFilesName = "ofc_inFiles";
+		string ofcLogsName = "ofc_Logs";
+		string ofcConvName = "Converted";
+
+		string ofcAppPath = String.Empty;
+		string ofcIniPath = String.Empty;
+		string ofcFilesPath = String.Empty;
+		string ofcLogsPath = String.Empty;
+		string ofcDestPathTemp = String.Empty;
+		string ofcSourcePathTemp = String.Empty;
+		string targetFilePath = String.Empty;
+		string workerDir = String.Empty;
+
+		/// <summary>
+		/// The work folder is fixed here from the system temp path; SetWorkDirectory later changes
+		/// workerDir but not the paths built from it.
+		/// </summary>
+		public OfcManager(string ofcDir)
+		{
+			// ‹‰‚Ì”_BTemp
+			workerDir = Path.GetTempPath();
+			ofcDirPath = ofcDir;
+			ofcAppPath = Path.Combine(ofcDirPath, ofcAppName);
+			ofcIniPath = Path.Combine(ofcDirPath, ofcIniName);
+			ofcFilesPath = Path.Combine(workerDir, ofcFilesName);
+			ofcLogsPath = Path.Combine(workerDir, ofcLogsName);
+			ofcDestPathTemp = Path.Combine(ofcFilesPath, ofcConvName);
+		}
+
+		/// <summary>
+		/// ofc.exe‚ğŠm”F
+		/// </summary>
+		/// <returns></returns>
+		public bool ExistOfc()
+		{
+			return File.Exists(ofcAppPath);
+		}
+
+		/// <summary>
+		/// Cleanup
+		/// </summary>
+		public void DeleteWorkSpace()
+		{
+			Cleanup(ofcFilesPath);
+			Cleanup(ofcLogsPath);
+		}
+		/// <summary>
+		/// íœ
+		/// </summary>
+		/// <param name="DeletePath"></param>
+		void Cleanup(string DeletePath)
+		{
+			if (Directory.Exists(DeletePath))
+			{
+				Directory.Delete(DeletePath, true);
+			}
+		}
+
+		public void SetWorkDirectory(string newDir)
+		{
+			if (Directory.Exists(newDir))
+			{
+				workerDir = newDir;
+			}
+		}
+
+		/// <summary>
+		/// ofc.ini‚Ìì¬
+		/// </summary>
+		string makeSPT(int n)
+		{
+			string tmpl = String.Empty;
+			for(int i = n; i > 0; i--)
+			{
+				tmpl += "*\\";
+			}
+			return tmpl;
+		}
+		public bool CreateOfcIni()
+		{
+			// The source template needs one wildcard per part of the destination path, so
+			// converted files land in one flat folder.
+			int n = ofcDestPathTemp.Split('\\').Length;
+			ofcSourcePathTemp = makeSPT(n);
+
+			bool status = true;
+
+			try
+			{
+				// Code page 932 (Shift-JIS) is used, so paths must be representable in it.
+				// Rewrites the ini in the tool folder on every call.
+				using (StreamWriter sw = new StreamWriter(ofcIniPath, false, System.Text.Encoding.GetEncoding(932)))
+				{
+					sw.WriteLine("[Run]");
+					sw.WriteLine("LogDestinationPath={0}", ofcLogsPath);
+					// The TimeOut value is handed to the converter as-is; its unit is set by the
+					// tool.
+					sw.WriteLine("TimeOut=300");
+					sw.WriteLine("[FoldersToConvert]");
+					sw.WriteLine("fldr={0}", ofcFilesPath);
+					sw.WriteLine("[ConversionInfo]");
+					sw.WriteLine("SourcePathTemplate={0}", ofcSourcePathTemp);
+					sw.WriteLine("DestinationPathTemplate={0}", ofcDestPathTemp);
+				}
+			}
+			catch
+			{
+				status = false;
+			}
+			return status;
+		}
+
+		public void ErrorReport(string a, string b)
+		{
+			// Overwrites the converter ini with the two lines, replacing the settings file.
+			using (StreamWriter sw = new StreamWriter(ofcIniPath, false, System.Text.Encoding.GetEncoding(932)))
+			{
+				sw.WriteLine(a);
+				sw.WriteLine(b);
+			}
+		}
+
+		/// <summary>
+		/// ƒtƒHƒ‹ƒ_‚Ìì¬
+		/// </summary>
+		/// <param name="DirPath"></param>
+		/// <returns></returns>
+		bool CreateDirectory(string DirPath)
+		{
+			if (!Directory.Exists(DirPath))
+			{
+				if (Directory.CreateDirectory(DirPath) == null)
+				{
+					return false;
+				}
+			}
+			return true;
+		}
+
+		public bool FileConvert(string convFilePath)
+		{
+			if (!ExistOfc()) return false;
+			if (!this.IsSupportFile(convFilePath)) return false;
+			// The ini is written before the work folders exist; the converter reads it only when
+			// started below.
+			if (!CreateOfcIni() || !File.Exists(ofcIniPath)) return false;
+
+			if (!CreateDirectory(ofcLogsPath) || !CreateDirectory(ofcFilesPath) || !CreateDirectory(ofcDestPathTemp))
+				return false;
+
+			// ’Ç‰Á
+			string inFile = Path.Combine(ofcFilesPath, Path.GetFileName(convFilePath));
+
+			try
+			{
+				// Overwrites a same-named file already in the input folder; clearing attributes
+				// lets a read-only source be deleted later.
+				File.Copy(convFilePath, inFile, true);
+				File.SetAttributes(inFile, FileAttributes.Normal);
+			}
+			catch
+			{
+				return false;
+			}
+
+			using (Process process = new Process())
+			{
+				lock (process)
+				{
+					try
+					{
+						process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+						process.StartInfo.FileName = ofcAppPath;
+						process.StartInfo.WorkingDirectory = ofcDirPath;
+						if (process.Start())
+						{
+							// Waits at most 60 s; on timeout the method still returns true and the
+							// converted file may not yet exist.
+							process.WaitForExit((int)(60 * 1000));
+						}
+					}
+					catch
+					{
+						return false;
+					}
+				}
+			}
+
+			// Set only when the converter was started or failed to start without an exception.
+			targetFilePath = convFilePath;
+
+			if (File.Exists(inFile))
+				File.Delete(inFile);
+
+			return true;
+		}
+
+		/// <summary>
+		/// OfcManager‚ªƒTƒ|[ƒg‚·‚é‚©‚Ç‚¤‚©
+		/// </summary>
+		/// <param name="FilePath">The file path.</param>
+		/// <returns>‚µ‚½‚Ü‚¤‚È‚çtrue</returns>
+		public bool IsSupportFile(string FilePath)
+		{
+			string ext = Path.GetExtension(FilePath);
+
+			// Case-sensitive ordinal-like compare, so ".DOC" is rejected.
+			return ext.CompareTo(".doc") == 0 ||
+					ext.CompareTo(".xls") == 0 ||
+					ext.CompareTo(".xlt") == 0 ||
+					ext.CompareTo(".xla") == 0 ||
+					ext.CompareTo(".ppt") == 0 ||
+					ext.CompareTo(".pot") == 0 ||
+					ext.CompareTo(".pps") == 0;
+		}
+
+		/// <summary>
+		/// ƒIƒŠƒWƒiƒ‹.docƒtƒ@ƒCƒ‹‚ğƒI[ˆÊ’u‚É‚Ä•¶ŒÉŒn‚ÌŽ–‚ÉŽg‚¤
+		/// </summary>
+		/// <returns></returns>
+		public string GetConvertedFilePath(string target)
+		{
+			string ret = String.Empty;
+			// •¶ŒÉŒn‚Ì”Ä‚¢Stringb
+			string tmpRoot = Path.GetFileNameWithoutExtension(target);
+
+			// –{–³‚¯‚êš’´‹}
+			if (!Directory.Exists(ofcDestPathTemp)) return String.Empty;
+
+			string[] convPath = Directory.GetFiles(ofcDestPathTemp);
+
+			foreach (string path in convPath)
+			{
+				// Substring match on the full path; with several matches the last listed wins, and
+				// a short name can match an unrelated file.
+				if (path.IndexOf(tmpRoot) >= 0) ret = path;
+			}
+
+			// Empty when nothing matched or the output folder is missing.
+			return ret;
+		}
+	}
+}
