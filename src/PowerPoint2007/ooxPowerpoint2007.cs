@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
@@ -42,7 +43,7 @@ namespace MSOffice.PowerPoint2007
 			try
 			{
 				//パッケージを開く
-				_package = Package.Open(FilePath, FileMode.Open);
+				_package = Package.Open(FilePath, FileMode.Open, FileAccess.Read);
 
 				//PowerPointデータへ
 				document = new ooxPowerpoint(ref _package);
@@ -68,6 +69,10 @@ namespace MSOffice.PowerPoint2007
 		[DispId(1)]
 		public void ToHtml(string path)
 		{
+			string Storage = String.Empty;
+			ulong Length = 0;
+			ToMemoryHtml(ref Storage, ref Length);
+			WriteStorage(path, Storage);
 		}
 
 		[DispId(2)]
@@ -119,6 +124,10 @@ namespace MSOffice.PowerPoint2007
 		[DispId(4)]
 		public void ToThumbnail(string path)
 		{
+			string Storage = String.Empty;
+			ulong Length = 0;
+			ToMemoryThumbnail(ref Storage, ref Length);
+			WriteStorage(path, Storage);
 		}
 
 		[DispId(5)]
@@ -166,6 +175,7 @@ namespace MSOffice.PowerPoint2007
 				//スライドインデックス
 				CurrentSlide = currSlide;
 				currSlide++;
+				Parse_Progress(currSlide, document.Slides.Count);
 
 				//見出しを作る
 				string slideName = String.Format("スライド{0}", currSlide);
@@ -261,6 +271,10 @@ namespace MSOffice.PowerPoint2007
 			}
 			//ワークスペースを削除
 			ofcMgr.DeleteWorkSpace();
+			if (fileMgr != null)
+			{
+				fileMgr.DeleteWorkSpace();
+			}
 		}
 		[DispId(10)]
 		public bool IsSupportFile(string Ext)
@@ -330,7 +344,8 @@ namespace MSOffice.PowerPoint2007
 			{
 				return;
 			}
-			if (fileMgr == null)
+			// The thumbnail is plain text: no picture there.
+			if (fileMgr == null || htmlWriter.Thumbnail)
 			{
 				return;
 			}
@@ -341,9 +356,8 @@ namespace MSOffice.PowerPoint2007
 			}
 			PackagePart Part = document.GetPackage().GetPart(PartUri);
 			String picFileName = Path.GetFileName(Pic.FileName);
-			// Path.GetFileName returns null only for null input, so this fallback runs only when
-			// Pic.FileName is null.
-			if (picFileName == null)
+			// An empty or missing descr falls back to the name of the image part.
+			if (String.IsNullOrEmpty(picFileName))
 			{
 				picFileName = Path.GetFileName(PartUri.ToString());
 			}
@@ -367,7 +381,7 @@ namespace MSOffice.PowerPoint2007
 			int picHeight = 0;
 
 			//スライドレイアウト画像のサイズは読みに行かねばならない
-			PackageRelationship pkgLayout = CurrentPart.GetRelationship("rId1");
+			PackageRelationship pkgLayout = CurrentPart.GetRelationshipsByType(@"http://schemas.openxmlformats.org/officeDocument/2006/relationships/slideLayout").FirstOrDefault();
 			if (pkgLayout != null)
 			{
 				Uri uriLayout = PackUriHelper.ResolvePartUri(pkgLayout.SourceUri, pkgLayout.TargetUri);
@@ -497,16 +511,15 @@ namespace MSOffice.PowerPoint2007
 				return;
 			}
 			string str = PackText.Text;
-			// Text is escaped before decoration, so markup added by DecolateText and the anchor
-			// tag is not escaped. The link target is attribute-encoded separately.
-			htmlWriter.EscapeString(ref str);
+			// DecolateText escapes the text once, before its tags and the anchor tag are added.
+			// The link target is attribute-encoded separately.
 			if (htmlWriter.Thumbnail == false)
 			{
 				//装飾
 				DecolateText decoText = new DecolateText(str, PackText.CharFormat);
 				str = decoText.DecoText;
 				//ハイパーリンク
-				if (PackText.RelId != String.Empty)
+				if (!String.IsNullOrEmpty(PackText.RelId))
 				{
 					PackagePart CurrentPart = document.GetSlidePart(CurrentSlide);
 					PackageRelationship pkgRel = CurrentPart.GetRelationship(PackText.RelId);
@@ -574,7 +587,7 @@ namespace MSOffice.PowerPoint2007
 						htmlWriter.RenderBeginTag("td");
 						foreach (PackageItem pkgItem in Cell.Items)
 						{
-							DispatchPackageItem(pkgItem, ref htmlWriter);
+							WriteTextBodyInTable((TextBody)pkgItem, ref htmlWriter);
 						}
 						htmlWriter.RenderEndTag();
 					}

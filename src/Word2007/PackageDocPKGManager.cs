@@ -7,12 +7,6 @@ using System.Xml;
 
 namespace MSOffice.Word2007
 {
-    class TblProperty
-    { }
-    class TblGrid
-    { }
-    class TblRowProperty
-    { }
     /// <summary>
     /// One table cell: its width and the paragraphs read from it. BuildCell always returns true.
     /// </summary>

@@ -25,6 +25,7 @@ namespace MSOffice.Word2007
             Footer,             //! フッター
             Picture,            //! 画像
             SmartArt,           //! SmartArt
+            EmbeddingObject,    //! OLE オブジェクト
         }
 
         /// <summary>

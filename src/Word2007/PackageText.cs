@@ -21,6 +21,13 @@ namespace MSOffice.Word2007
 	        }
         }
 
+        private PackageCharFormat charFormat;
+        public PackageCharFormat CharFormat
+        {
+            get { return charFormat; }
+            set { charFormat = value; }
+        }
+
         public PackageText()
         {
             Type = PackageItem.DocPackageItemType.Text;
