@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Packaging;
 using System.Text;
+using MSOffice.Html;
 
 namespace MSOffice
 {
@@ -47,6 +48,143 @@ namespace MSOffice
         protected bool FindExtension(string Ext, string[] SupportExt)
         {
             return Array.IndexOf(SupportExt, Ext) >= 0;
+        }
+
+        /// <summary>
+        /// Sets FilePath: an old binary file is read from the copy that ofc.exe converted.
+        /// </summary>
+        protected bool OpenPath(string path)
+        {
+            //ファイル管理
+            if (ofcMgr == null)
+            {
+                ofcMgr = new MSOffice.OfcManager(OfcDir);
+            }
+
+            //OOXML ファイルの場合は OfcDir に変換先ファイルがないか検索
+            if (ofcMgr.IsSupportFile(path))
+            {
+                // A converted copy already present in OfcDir is reused. Otherwise conversion is
+                // attempted, and failure returns false without opening anything.
+                if (ofcMgr.GetConvertedFilePath(path) != String.Empty)
+                {
+                    FilePath = ofcMgr.GetConvertedFilePath(path);
+                }
+                else if (ofcMgr.FileConvert(path))
+                {
+                    FilePath = ofcMgr.GetConvertedFilePath(path);
+                }
+                else
+                {
+                    return false;
+                }
+            }
+            else
+            {
+                FilePath = path;
+            }
+            return true;
+        }
+
+        protected void ClosePackage()
+        {
+            //パッケージを閉じる
+            if (_package != null)
+            {
+                _package.Close();
+                _package = null;
+            }
+        }
+
+        protected void CleanupWorkSpace()
+        {
+            // Creating the manager here lets Cleanup work even when Open was never called.
+            if (ofcMgr == null)
+            {
+                //ファイル管理
+                ofcMgr = new MSOffice.OfcManager(OfcDir);
+            }
+            //ワークスペースを削除
+            ofcMgr.DeleteWorkSpace();
+            if (fileMgr != null)
+            {
+                fileMgr.DeleteWorkSpace();
+            }
+        }
+
+        protected static bool IsScriptTarget(string target)
+        {
+            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+            // Characters at or below a space, such as whitespace and control characters, are
+            // dropped before the comparison. This way "java script:x" and " JavaScript:x" are both
+            // caught.
+            foreach (char c in target)
+            {
+                if (c > ' ')
+                {
+                    sb.Append(c);
+                }
+            }
+            string compact = sb.ToString();
+            return compact.StartsWith("javascript:", StringComparison.OrdinalIgnoreCase)
+                || compact.StartsWith("vbscript:", StringComparison.OrdinalIgnoreCase);
+        }
+
+        protected delegate void BodyWriter(ref CustumHtmlTextWriter htmlWriter);
+
+        /// <summary>
+        /// The frame of ToMemoryHtml and ToMemoryThumbnail: the HTML gets the file name as its
+        /// title and the shift-jis header; the thumbnail is plain text, counted for the limit.
+        /// </summary>
+        protected void WriteMemory(ref string Storage, ref ulong Length, bool thumbnail, BodyWriter writeBody)
+        {
+            using (StringWriter stringWriter = new StringWriter())
+            using (CustumHtmlTextWriter htmlWriter = new CustumHtmlTextWriter(stringWriter))
+            {
+                CustumHtmlTextWriter writer = htmlWriter;
+                if (thumbnail)
+                {
+                    writer.Counted = true;
+                    writer.Thumbnail = true;
+                    writeBody(ref writer);
+                }
+                else
+                {
+                    Parse_Start();
+                    if (fileMgr == null)
+                    {
+                        fileMgr = new FileManager(UrlBase);
+                    }
+                    writer.Title = Path.GetFileName(FilePath);
+                    writer.Charset = "shift-jis";
+                    writer.WriteBeforeBody();
+                    writeBody(ref writer);
+                    writer.WriteAfterBody();
+                }
+                writer.Flush();
+                Storage = stringWriter.ToString();
+                Length = (ulong)Storage.Length;
+            }
+        }
+
+        /// <summary>
+        /// Copies a picture part into the work folder and returns its path there. An empty name
+        /// falls back to the name of the part.
+        /// </summary>
+        protected string CopyToWorkSpace(PackagePart Part, string fileName)
+        {
+            string picFileName = Path.GetFileName(fileName);
+            if (String.IsNullOrEmpty(picFileName))
+            {
+                picFileName = Path.GetFileName(Part.Uri.ToString());
+            }
+            string savePath = Path.Combine(fileMgr.GetWorkSpaceDir(FilePath), picFileName);
+            using (Stream source = Part.GetStream(FileMode.Open, FileAccess.Read))
+            using (FileStream targetStream = new FileStream(savePath, FileMode.Create, FileAccess.Write))
+            {
+                StreamController.CopyStream(source, targetStream);
+            }
+            return savePath;
         }
 
         /// <summary>

@@ -78,47 +78,13 @@ namespace MSOffice.PowerPoint2007
 		[DispId(2)]
 		public bool Open(String path)
 		{
-			//ファイル管理
-			if (ofcMgr == null)
-			{
-				ofcMgr = new MSOffice.OfcManager(OfcDir);
-			}
-
-			//OOXML ファイルの場合は OfcDir に変換先ファイルがないか検索
-			if (ofcMgr.IsSupportFile(path))
-			{
-				// A converted copy already present in OfcDir is reused. Otherwise conversion is
-				// attempted, and failure returns false without opening anything.
-				if (ofcMgr.GetConvertedFilePath(path) != String.Empty)
-				{
-					FilePath = ofcMgr.GetConvertedFilePath(path);
-				}
-				else if (ofcMgr.FileConvert(path))
-				{
-					FilePath = ofcMgr.GetConvertedFilePath(path);
-				}
-				else
-				{
-					return false;
-				}
-			}
-			else
-			{
-				FilePath = path;
-			}
-
-			return Ready();
+			return OpenPath(path) && Ready();
 		}
 
 		[DispId(3)]
 		public void Close()
 		{
-			  //パッケージを閉じる
-			  if (_package != null)
-			  {
-					_package.Close();
-					_package = null;
-			  }
+			ClosePackage();
 		}
 
 		[DispId(4)]
@@ -263,18 +229,7 @@ namespace MSOffice.PowerPoint2007
 		[DispId(9)]
 		public void Cleanup()
 		{
-			// Creating the manager here lets Cleanup work even when Open was never called.
-			if (ofcMgr == null)
-			{
-				//ファイル管理
-				ofcMgr = new MSOffice.OfcManager(OfcDir);
-			}
-			//ワークスペースを削除
-			ofcMgr.DeleteWorkSpace();
-			if (fileMgr != null)
-			{
-				fileMgr.DeleteWorkSpace();
-			}
+			CleanupWorkSpace();
 		}
 		[DispId(10)]
 		public bool IsSupportFile(string Ext)
@@ -536,24 +491,6 @@ namespace MSOffice.PowerPoint2007
 				}
 			}
 			htmlWriter.Write(str);
-		}
-
-		private static bool IsScriptTarget(string target)
-		{
-			System.Text.StringBuilder sb = new System.Text.StringBuilder();
-			// Characters at or below a space, such as whitespace and control characters, are
-			// dropped before the comparison. This way "java script:x" and " JavaScript:x" are both
-			// caught.
-			foreach (char c in target)
-			{
-				if (c > ' ')
-				{
-					sb.Append(c);
-				}
-			}
-			string compact = sb.ToString();
-			return compact.StartsWith("javascript:", StringComparison.OrdinalIgnoreCase)
-				|| compact.StartsWith("vbscript:", StringComparison.OrdinalIgnoreCase);
 		}
 
 		private void WriteTable(PackageTbl Table, ref CustumHtmlTextWriter htmlWriter)

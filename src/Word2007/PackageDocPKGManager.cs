@@ -4,9 +4,208 @@ using System.Linq;
 using System.IO;
 using System.Text;
 using System.Xml;
+using System.IO.Packaging;
 
 namespace MSOffice.Word2007
 {
+    /// <summary>
+    /// Reads the document part of an opened package: the body items in order, the last section,
+    /// the bookmarks, and the parts behind the document part's relationship ids.
+    /// </summary>
+    class PackageDocPKGManager
+    {
+        private Package pack;
+        private PackagePart docPart;
+        private XmlDocument numberingDoc;
+
+        public XmlNamespaceManager NsMgr;
+        public List<PackageItem> Items = new List<PackageItem>();
+        public PackageSection LastSection = new PackageSection();
+        public BookmarkManager Bookmarks = new BookmarkManager();
+
+        public PackageDocPKGManager(ref Package package)
+        {
+            pack = package;
+        }
+
+        public bool LoadPackage()
+        {
+            foreach (PackageRelationship rel in pack.GetRelationshipsByType("http://schemas.openxmlformats.org/officeDocument/2006/relationships/officeDocument"))
+            {
+                docPart = pack.GetPart(PackUriHelper.ResolvePartUri(rel.SourceUri, rel.TargetUri));
+                break;
+            }
+            if (docPart == null)
+            {
+                return false;
+            }
+            XmlDocument doc = LoadXml(docPart);
+            NsMgr = new XmlNamespaceManager(doc.NameTable);
+            NsMgr.AddNamespace("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            NsMgr.AddNamespace("r", "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
+            NsMgr.AddNamespace("wp", "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
+            NsMgr.AddNamespace("a", "http://schemas.openxmlformats.org/drawingml/2006/main");
+            NsMgr.AddNamespace("pic", "http://schemas.openxmlformats.org/drawingml/2006/picture");
+            NsMgr.AddNamespace("dgm", "http://schemas.openxmlformats.org/drawingml/2006/diagram");
+            NsMgr.AddNamespace("v", "urn:schemas-microsoft-com:vml");
+            NsMgr.AddNamespace("o", "urn:schemas-microsoft-com:office:office");
+
+            XmlNode body = doc.SelectSingleNode("/w:document/w:body", NsMgr);
+            if (body == null)
+            {
+                return false;
+            }
+            foreach (XmlNode node in body.ChildNodes)
+            {
+                if (node.Name == "w:p")
+                {
+                    PackageParagraph para = new PackageParagraph(NsMgr);
+                    if (para.BuildPara(node))
+                    {
+                        Items.Add(para);
+                        AddBookmarks(para);
+                    }
+                }
+                else if (node.Name == "w:tbl")
+                {
+                    PackageTable table = new PackageTable(NsMgr);
+                    if (table.Build(node))
+                    {
+                        Items.Add(table);
+                        foreach (TblRow row in table.Rows)
+                            foreach (TblCell cell in row.Cells)
+                                cell.Paras.ForEach(AddBookmarks);
+                    }
+                }
+                else if (node.Name == "w:sectPr")
+                {
+                    LastSection.Build(node);
+                }
+            }
+
+            PackagePart numberingPart = GetPartByType("numbering");
+            if (numberingPart != null)
+            {
+                numberingDoc = LoadXml(numberingPart);
+            }
+            return true;
+        }
+
+        private static XmlDocument LoadXml(PackagePart part)
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.XmlResolver = null;
+            doc.Load(part.GetStream(FileMode.Open, FileAccess.Read));
+            return doc;
+        }
+
+        private void AddBookmarks(PackageParagraph para)
+        {
+            foreach (PackageItem item in para.Items)
+            {
+                if (item.Type == PackageItem.DocPackageItemType.Bookmark && ((PackageBookmark)item).Name != null)
+                {
+                    Bookmarks.AddBookmark(((PackageBookmark)item).Name);
+                }
+            }
+        }
+
+        private PackagePart GetPartByType(string relType)
+        {
+            foreach (PackageRelationship rel in docPart.GetRelationshipsByType("http://schemas.openxmlformats.org/officeDocument/2006/relationships/" + relType))
+            {
+                return pack.GetPart(PackUriHelper.ResolvePartUri(rel.SourceUri, rel.TargetUri));
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The relationship of the document part with this id, or null.
+        /// </summary>
+        public PackageRelationship GetRelationship(string relId)
+        {
+            if (String.IsNullOrEmpty(relId) || !docPart.RelationshipExists(relId))
+            {
+                return null;
+            }
+            return docPart.GetRelationship(relId);
+        }
+
+        /// <summary>
+        /// The part behind a relationship id of the document part (an image, SmartArt data, a
+        /// header or footer), or null.
+        /// </summary>
+        public PackagePart GetPart(string relId)
+        {
+            PackageRelationship rel = GetRelationship(relId);
+            if (rel == null || rel.TargetMode == TargetMode.External)
+            {
+                return null;
+            }
+            return pack.GetPart(PackUriHelper.ResolvePartUri(rel.SourceUri, rel.TargetUri));
+        }
+
+        /// <summary>
+        /// The paragraphs of a header or footer part.
+        /// </summary>
+        public List<PackageParagraph> GetHeaderFooter(string relId)
+        {
+            List<PackageParagraph> paras = new List<PackageParagraph>();
+            PackagePart part = GetPart(relId);
+            if (part != null)
+            {
+                foreach (XmlNode node in LoadXml(part).DocumentElement.SelectNodes("w:p", NsMgr))
+                {
+                    PackageParagraph para = new PackageParagraph(NsMgr);
+                    if (para.BuildPara(node))
+                    {
+                        paras.Add(para);
+                    }
+                }
+            }
+            return paras;
+        }
+
+        /// <summary>
+        /// The text of a part, each a:t on a line of its own (the data part of a SmartArt).
+        /// </summary>
+        public List<string> GetDrawingTexts(string relId)
+        {
+            List<string> texts = new List<string>();
+            PackagePart part = GetPart(relId);
+            if (part != null)
+            {
+                foreach (XmlNode node in LoadXml(part).SelectNodes("//a:t", NsMgr))
+                {
+                    texts.Add(node.InnerText);
+                }
+            }
+            return texts;
+        }
+
+        /// <summary>
+        /// w:num → w:abstractNum → w:lvl of its ilvl → w:numFmt: "bullet" is Bullet, any other
+        /// format Decimal; no numbering None.
+        /// </summary>
+        public NumberingType GetNumberingType(NumberingProperty NumPr)
+        {
+            if (NumPr == null || NumPr.NumId == null || numberingDoc == null)
+            {
+                return NumberingType.None;
+            }
+            XmlNode abstractId = numberingDoc.SelectSingleNode(String.Format("/w:numbering/w:num[@w:numId='{0}']/w:abstractNumId/@w:val", NumPr.NumId), NsMgr);
+            if (abstractId == null)
+            {
+                return NumberingType.None;
+            }
+            XmlNode numFmt = numberingDoc.SelectSingleNode(String.Format("/w:numbering/w:abstractNum[@w:abstractNumId='{0}']/w:lvl[@w:ilvl='{1}']/w:numFmt/@w:val", abstractId.Value, NumPr.ListLevel ?? "0"), NsMgr);
+            if (numFmt == null)
+            {
+                return NumberingType.None;
+            }
+            return numFmt.Value == "bullet" ? NumberingType.Bullet : NumberingType.Decimal;
+        }
+    }
     /// <summary>
     /// One table cell: its width and the paragraphs read from it. BuildCell always returns true.
     /// </summary>

@@ -20,6 +20,12 @@ namespace MSOffice.Tests
                 Assert.Contains("#sld_1</link>", form.IndexXmlBox.Text);
                 Assert.Contains(pkg.Path, form.StatusLabel.Text);
                 string picture = System.Text.RegularExpressions.Regex.Match(form.HtmlBox.Text, "<img src=\"([^\"]+)\"").Groups[1].Value;
+                using (TestPackage word = WordTests.CreateDocument(WordTests.P(WordTests.R("Word text"))))
+                {
+                    form.FilePathBox.Text = word.Path;
+                    form.Convert();
+                    Assert.Contains("Word text", form.ThumbnailBox.Text);
+                }
                 form.Close();
                 Assert.False(File.Exists(picture));
             }
