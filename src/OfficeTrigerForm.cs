@@ -33,7 +33,7 @@ namespace MSOffice
         // 変換クラスの一覧
         private static OoxBase[] CreateConverters()
         {
-            return new OoxBase[] { new OoxPptxDocument(), new Word2007.OoxDocxDocument() };
+            return new OoxBase[] { new OoxPptxDocument(), new Word2007.OoxDocxDocument(), new Excel2007.OoxXlsxDocument() };
         }
 
         private void InitializeComponent()

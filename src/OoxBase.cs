@@ -167,6 +167,16 @@ namespace MSOffice
             }
         }
 
+        // 文字列は一度だけエスケープする (DecolateText); the thumbnail takes it as it is.
+        protected static void WriteString(string Text, PackageCharFormat CharFormat, ref CustumHtmlTextWriter htmlWriter)
+        {
+            if (Text == null)
+            {
+                return;
+            }
+            htmlWriter.Write(htmlWriter.Thumbnail ? Text : new DecolateText(Text, CharFormat).DecoText);
+        }
+
         /// <summary>
         /// Copies a picture part into the work folder and returns its path there. An empty name
         /// falls back to the name of the part.

@@ -103,8 +103,8 @@ namespace MSOffice.Excel2007
                     {
                         Uri pathuri = PackUriHelper.ResolvePartUri(packr.SourceUri, packr.TargetUri);
                         sheetPart = pack.GetPart(pathuri);
-                        // Every sheet appends to the shared Items and Links lists. SheetData keeps
-                        // the sheet name, but drawings and links carry no sheet reference.
+                        // Every sheet appends to the shared Items and Links lists. SheetData and the
+                        // links keep the sheet name; a drawing follows the SheetData of its sheet.
                         ParseSheet(SheetName, sheetPart, nsMgr);
 
                         SheetParts.Add(sheetPart);
@@ -139,7 +139,7 @@ namespace MSOffice.Excel2007
 
         /// <summary>
         /// Only direct children of worksheet become items, while hyperlinks are collected from
-        /// anywhere in the part.
+        /// anywhere in the part, each with the name of its sheet.
         /// </summary>
         private void ParseSheet(string SheetName, PackagePart SheetPart, XmlNamespaceManager nsMgr)
         {
@@ -173,7 +173,7 @@ namespace MSOffice.Excel2007
             XmlNodeList hlinkList = doc.SelectNodes("//x:hyperlink", nsMgr);
             foreach (XmlNode n in hlinkList)
             {
-                Links.Add(new Hyperlink(n));
+                Links.Add(new Hyperlink(n) { SheetName = SheetName });
             }
         }
 
@@ -232,8 +232,8 @@ namespace MSOffice.Excel2007
         }
 
         /// <summary>
-        /// A plain t child sets the text and ends the scan. Scanning also stops at the first rPh
-        /// child, so nothing after it is read.
+        /// A plain t child sets the text and ends the scan; the runs (r) of rich text are joined.
+        /// Scanning also stops at the first rPh child, so nothing after it is read.
         /// </summary>
         public bool Build(XmlNode siNode)
         {
@@ -250,7 +250,7 @@ namespace MSOffice.Excel2007
                     {
                         if (_t.Name == "t")
                         {
-                            this.Text = _t.InnerText;
+                            this.Text += _t.InnerText;
                             break;
                         }
                     }
@@ -517,6 +517,7 @@ namespace MSOffice.Excel2007
         private string relId;
         private string location;
         private string display;
+        public string SheetName;
         public string RefPos
         {
             get { return refPos; }

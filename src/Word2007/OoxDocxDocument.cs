@@ -232,16 +232,6 @@ namespace MSOffice.Word2007
 			WriteItems(Run.Items, ref htmlWriter);
 		}
 
-		// 文字列は一度だけエスケープする (DecolateText)
-		private void WriteString(string Text, PackageCharFormat CharFormat, ref CustumHtmlTextWriter htmlWriter)
-		{
-			if (Text == null)
-			{
-				return;
-			}
-			htmlWriter.Write(htmlWriter.Thumbnail ? Text : new DecolateText(Text, CharFormat).DecoText);
-		}
-
 		private void WriteBookmark(PackageBookmark Bookmark, ref CustumHtmlTextWriter htmlWriter)
 		{
 			string id = document.Bookmarks.GetBookmarkIdForName(Bookmark.Name);

@@ -26,6 +26,12 @@ namespace MSOffice.Tests
                     form.Convert();
                     Assert.Contains("Word text", form.ThumbnailBox.Text);
                 }
+                using (TestPackage excel = ExcelTests.CreateWorkbook())
+                {
+                    form.FilePathBox.Text = excel.Path;
+                    form.Convert();
+                    Assert.Contains("#sht_2</link>", form.IndexXmlBox.Text);
+                }
                 form.Close();
                 Assert.False(File.Exists(picture));
             }
