@@ -3,6 +3,9 @@ using System.IO;
 using System.IO.Packaging;
 using System.Text;
 
+// OfcManager works in fixed folders under the temp path, which every converter's Cleanup deletes.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace MSOffice.Tests
 {
     /// <summary>
@@ -20,14 +23,14 @@ namespace MSOffice.Tests
             package = Package.Open(Path, FileMode.Create);
         }
 
-        public PackagePart Part(string uri, string content)
+        public PackagePart Part(string uri, string content, string contentType = "application/xml")
         {
-            return Part(uri, Encoding.UTF8.GetBytes(content));
+            return Part(uri, Encoding.UTF8.GetBytes(content), contentType);
         }
 
-        public PackagePart Part(string uri, byte[] content)
+        public PackagePart Part(string uri, byte[] content, string contentType = "application/xml")
         {
-            PackagePart part = package.CreatePart(new Uri(uri, UriKind.Relative), "application/xml");
+            PackagePart part = package.CreatePart(new Uri(uri, UriKind.Relative), contentType);
             using (Stream s = part.GetStream())
             {
                 s.Write(content, 0, content.Length);
@@ -36,9 +39,9 @@ namespace MSOffice.Tests
         }
 
         /// <summary>The officeDocument part, with the package relationship to it.</summary>
-        public PackagePart Main(string uri, string content)
+        public PackagePart Main(string uri, string content, string contentType = "application/xml")
         {
-            PackagePart part = Part(uri, content);
+            PackagePart part = Part(uri, content, contentType);
             package.CreateRelationship(part.Uri, TargetMode.Internal, R + "/officeDocument");
             return part;
         }

@@ -38,10 +38,12 @@ namespace MSOffice.Tests
         {
             TestPackage pkg = new TestPackage("docx");
             var doc = pkg.Main("/word/document.xml", "<w:document " + NS + "><w:body>" + body +
-                "<w:sectPr><w:headerReference w:type=\"default\" r:id=\"rId4\"/></w:sectPr></w:body></w:document>");
+                "<w:sectPr><w:headerReference w:type=\"default\" r:id=\"rId4\"/></w:sectPr></w:body></w:document>",
+                "application/vnd.openxmlformats-officedocument.wordprocessingml.document.main+xml");
             pkg.Part("/word/numbering.xml", "<w:numbering " + NS + ">" + Abstract(0, "bullet") + Abstract(1, "decimal") +
                 Num(1, 0) + Num(2, 1) + "</w:numbering>");
-            pkg.Part("/word/header1.xml", "<w:hdr " + NS + ">" + P(R("Header text")) + "</w:hdr>");
+            pkg.Part("/word/header1.xml", "<w:hdr " + NS + ">" + P(R("Header text")) + "</w:hdr>",
+                "application/vnd.openxmlformats-officedocument.wordprocessingml.header+xml");
             pkg.Part("/word/media/image1.png", new byte[] { 0x89, 0x50, 0x4E, 0x47 });
             TestPackage.Rel(doc, "rId1", "numbering", "numbering.xml");
             TestPackage.Rel(doc, "rId2", "hyperlink", "http://example.com/", true);
