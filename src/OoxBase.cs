@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Packaging;
+using System.Runtime.InteropServices;
 using System.Text;
 using MSOffice.Html;
 
@@ -12,7 +13,7 @@ namespace MSOffice
     /// The events carry the names of IEventSource, which the converters name in
     /// ComSourceInterfaces.
     /// </summary>
-    public class OoxBase
+    public abstract class OoxBase
     {
         public event ParseStartDelegate StartEvent;
         public event NotifyProgressDelegate NotifyProgress;
@@ -28,6 +29,79 @@ namespace MSOffice
         protected FileManager fileMgr;
         protected List<MSOfficeXmlItem> XmlItems = new List<MSOfficeXmlItem>();
         protected XmlGenerater xmlGenerater = new XmlGenerater();
+
+        public abstract void ToMemoryHtml(ref string Storage, ref ulong Length);
+
+        public abstract void ToMemoryThumbnail(ref string Storage, ref ulong Length);
+
+        /// <summary>
+        /// ToHtml and ToThumbnail write in the shift-jis that the HTML header declares.
+        /// </summary>
+        [DispId(1)]
+        public void ToHtml(string path)
+        {
+            string Storage = String.Empty;
+            ulong Length = 0;
+            ToMemoryHtml(ref Storage, ref Length);
+            File.WriteAllText(path, Storage, Encoding.GetEncoding("shift_jis"));
+        }
+
+        [DispId(3)]
+        public void Close()
+        {
+            //パッケージを閉じる
+            if (_package != null)
+            {
+                _package.Close();
+                _package = null;
+            }
+        }
+
+        [DispId(4)]
+        public void ToThumbnail(string path)
+        {
+            string Storage = String.Empty;
+            ulong Length = 0;
+            ToMemoryThumbnail(ref Storage, ref Length);
+            File.WriteAllText(path, Storage, Encoding.GetEncoding("shift_jis"));
+        }
+
+        [DispId(7)]
+        public void ToMemoryIndexXml(ref string Storage, string UrlBase)
+        {
+            // This relies on XmlItems filled during ToMemoryHtml.
+            xmlGenerater.UrlBase = UrlBase;
+            xmlGenerater.ToMemoryXml(ref Storage, FilePath, XmlItems);
+        }
+
+        [DispId(8)]
+        public void SetUrlBase(string urlBase)
+        {
+            UrlBase = urlBase;
+        }
+
+        [DispId(9)]
+        public void Cleanup()
+        {
+            // Creating the manager here lets Cleanup work even when Open was never called.
+            if (ofcMgr == null)
+            {
+                //ファイル管理
+                ofcMgr = new MSOffice.OfcManager(OfcDir);
+            }
+            //ワークスペースを削除
+            ofcMgr.DeleteWorkSpace();
+            if (fileMgr != null)
+            {
+                fileMgr.DeleteWorkSpace();
+            }
+        }
+
+        [DispId(11)]
+        public void SetOfcFolderPath(string OfcDirPath)
+        {
+            OfcDir = OfcDirPath;
+        }
 
         protected void Parse_Start()
         {
@@ -84,32 +158,6 @@ namespace MSOffice
                 FilePath = path;
             }
             return true;
-        }
-
-        protected void ClosePackage()
-        {
-            //パッケージを閉じる
-            if (_package != null)
-            {
-                _package.Close();
-                _package = null;
-            }
-        }
-
-        protected void CleanupWorkSpace()
-        {
-            // Creating the manager here lets Cleanup work even when Open was never called.
-            if (ofcMgr == null)
-            {
-                //ファイル管理
-                ofcMgr = new MSOffice.OfcManager(OfcDir);
-            }
-            //ワークスペースを削除
-            ofcMgr.DeleteWorkSpace();
-            if (fileMgr != null)
-            {
-                fileMgr.DeleteWorkSpace();
-            }
         }
 
         protected static bool IsScriptTarget(string target)
@@ -195,14 +243,6 @@ namespace MSOffice
                 StreamController.CopyStream(source, targetStream);
             }
             return savePath;
-        }
-
-        /// <summary>
-        /// ToHtml and ToThumbnail write in the shift-jis that the HTML header declares.
-        /// </summary>
-        protected static void WriteStorage(string path, string Storage)
-        {
-            File.WriteAllText(path, Storage ?? String.Empty, Encoding.GetEncoding("shift_jis"));
         }
     }
 }

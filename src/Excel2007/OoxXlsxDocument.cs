@@ -31,19 +31,10 @@ namespace MSOffice.Excel2007
 			}
 			catch
 			{
-				ClosePackage();
+				Close();
 				return false;
 			}
 			return document.LoadPackage();
-		}
-
-		[DispId(1)]
-		public void ToHtml(string path)
-		{
-			string Storage = String.Empty;
-			ulong Length = 0;
-			ToMemoryHtml(ref Storage, ref Length);
-			WriteStorage(path, Storage);
 		}
 
 		[DispId(2)]
@@ -52,23 +43,8 @@ namespace MSOffice.Excel2007
 			return OpenPath(path) && Ready();
 		}
 
-		[DispId(3)]
-		public void Close()
-		{
-			ClosePackage();
-		}
-
-		[DispId(4)]
-		public void ToThumbnail(string path)
-		{
-			string Storage = String.Empty;
-			ulong Length = 0;
-			ToMemoryThumbnail(ref Storage, ref Length);
-			WriteStorage(path, Storage);
-		}
-
 		[DispId(5)]
-		public void ToMemoryHtml(ref string Storage, ref ulong Length)
+		public override void ToMemoryHtml(ref string Storage, ref ulong Length)
 		{
 			if (document != null)
 			{
@@ -77,7 +53,7 @@ namespace MSOffice.Excel2007
 		}
 
 		[DispId(6)]
-		public void ToMemoryThumbnail(ref string Storage, ref ulong Length)
+		public override void ToMemoryThumbnail(ref string Storage, ref ulong Length)
 		{
 			if (document != null)
 			{
@@ -85,36 +61,10 @@ namespace MSOffice.Excel2007
 			}
 		}
 
-		[DispId(7)]
-		public void ToMemoryIndexXml(ref string Storage, string UrlBase)
-		{
-			// This relies on XmlItems filled by WriteSheets during ToMemoryHtml.
-			xmlGenerater.UrlBase = UrlBase;
-			xmlGenerater.ToMemoryXml(ref Storage, FilePath, XmlItems);
-		}
-
-		[DispId(8)]
-		public void SetUrlBase(string urlBase)
-		{
-			UrlBase = urlBase;
-		}
-
-		[DispId(9)]
-		public void Cleanup()
-		{
-			CleanupWorkSpace();
-		}
-
 		[DispId(10)]
 		public bool IsSupportFile(string Ext)
 		{
 			return FindExtension(Ext, new string[] { "xls", "xlt", "xla", "xlsx", "xlsm", "xltx", "xltm" });
-		}
-
-		[DispId(11)]
-		public void SetOfcFolderPath(string OfcDirPath)
-		{
-			OfcDir = OfcDirPath;
 		}
 
 		[DispId(12)]

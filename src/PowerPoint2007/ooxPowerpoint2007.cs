@@ -66,38 +66,14 @@ namespace MSOffice.PowerPoint2007
 			return document.LoadPackage();
 		}
 
-		[DispId(1)]
-		public void ToHtml(string path)
-		{
-			string Storage = String.Empty;
-			ulong Length = 0;
-			ToMemoryHtml(ref Storage, ref Length);
-			WriteStorage(path, Storage);
-		}
-
 		[DispId(2)]
 		public bool Open(String path)
 		{
 			return OpenPath(path) && Ready();
 		}
 
-		[DispId(3)]
-		public void Close()
-		{
-			ClosePackage();
-		}
-
-		[DispId(4)]
-		public void ToThumbnail(string path)
-		{
-			string Storage = String.Empty;
-			ulong Length = 0;
-			ToMemoryThumbnail(ref Storage, ref Length);
-			WriteStorage(path, Storage);
-		}
-
 		[DispId(5)]
-		public void ToMemoryHtml(ref string Storage, ref ulong Length)
+		public override void ToMemoryHtml(ref string Storage, ref ulong Length)
 		{
 			if (document == null)
 			{
@@ -163,7 +139,7 @@ namespace MSOffice.PowerPoint2007
 		}
 
 		[DispId(6)]
-		public void ToMemoryThumbnail(ref string Storage, ref ulong Length)
+		public override void ToMemoryThumbnail(ref string Storage, ref ulong Length)
 		{
 			if (document == null)
 			{
@@ -212,25 +188,6 @@ namespace MSOffice.PowerPoint2007
 			}
 		}
 
-		[DispId(7)]
-		public void ToMemoryIndexXml(ref string Storage, string UrlBase)
-		{
-			// This relies on XmlItems filled by WriteSlides during ToMemoryHtml.
-			xmlGenerater.UrlBase = UrlBase;
-			xmlGenerater.ToMemoryXml(ref Storage, FilePath, XmlItems);
-		}
-
-		[DispId(8)]
-		public void SetUrlBase(string urlBase)
-		{
-			UrlBase = urlBase;
-		}
-
-		[DispId(9)]
-		public void Cleanup()
-		{
-			CleanupWorkSpace();
-		}
 		[DispId(10)]
 		public bool IsSupportFile(string Ext)
 		{
@@ -247,12 +204,6 @@ namespace MSOffice.PowerPoint2007
 			};
 
 			return FindExtension(Ext, supportExt);
-		}
-
-		[DispId(11)]
-		public void SetOfcFolderPath(string OfcDirPath)
-		{
-			OfcDir = OfcDirPath;
 		}
 
 		[DispId(12)]

@@ -29,19 +29,10 @@ namespace MSOffice.Word2007
 			}
 			catch
 			{
-				ClosePackage();
+				Close();
 				return false;
 			}
 			return document.LoadPackage();
-		}
-
-		[DispId(1)]
-		public void ToHtml(string path)
-		{
-			string Storage = String.Empty;
-			ulong Length = 0;
-			ToMemoryHtml(ref Storage, ref Length);
-			WriteStorage(path, Storage);
 		}
 
 		[DispId(2)]
@@ -50,23 +41,8 @@ namespace MSOffice.Word2007
 			return OpenPath(path) && Ready();
 		}
 
-		[DispId(3)]
-		public void Close()
-		{
-			ClosePackage();
-		}
-
-		[DispId(4)]
-		public void ToThumbnail(string path)
-		{
-			string Storage = String.Empty;
-			ulong Length = 0;
-			ToMemoryThumbnail(ref Storage, ref Length);
-			WriteStorage(path, Storage);
-		}
-
 		[DispId(5)]
-		public void ToMemoryHtml(ref string Storage, ref ulong Length)
+		public override void ToMemoryHtml(ref string Storage, ref ulong Length)
 		{
 			if (document != null)
 			{
@@ -75,7 +51,7 @@ namespace MSOffice.Word2007
 		}
 
 		[DispId(6)]
-		public void ToMemoryThumbnail(ref string Storage, ref ulong Length)
+		public override void ToMemoryThumbnail(ref string Storage, ref ulong Length)
 		{
 			if (document != null)
 			{
@@ -83,36 +59,10 @@ namespace MSOffice.Word2007
 			}
 		}
 
-		[DispId(7)]
-		public void ToMemoryIndexXml(ref string Storage, string UrlBase)
-		{
-			// This relies on XmlItems filled by WriteBookmark during ToMemoryHtml.
-			xmlGenerater.UrlBase = UrlBase;
-			xmlGenerater.ToMemoryXml(ref Storage, FilePath, XmlItems);
-		}
-
-		[DispId(8)]
-		public void SetUrlBase(string urlBase)
-		{
-			UrlBase = urlBase;
-		}
-
-		[DispId(9)]
-		public void Cleanup()
-		{
-			CleanupWorkSpace();
-		}
-
 		[DispId(10)]
 		public bool IsSupportFile(string Ext)
 		{
 			return FindExtension(Ext, new string[] { "doc", "docx", "docm", "dotx", "dotm" });
-		}
-
-		[DispId(11)]
-		public void SetOfcFolderPath(string OfcDirPath)
-		{
-			OfcDir = OfcDirPath;
 		}
 
 		[DispId(12)]

@@ -90,7 +90,7 @@ namespace MSOffice.Tests
             Assert.Matches("<td width=\"100\">cell A<br /></td><td width=\"0\"><br /></td>", html);
             Assert.Matches("<img src=\"[^\"]+image1.png\" width=\"200\" height=\"100\" alt=\"Logo\" />", html);
             Assert.True(html.IndexOf("Image:") < html.IndexOf("Header text"));
-            Assert.Equal(1, Regex.Matches(html, "Header text").Count);
+            Assert.Single(Regex.Matches(html, "Header text"));
             Assert.Contains("Bold <b> it un", result[1]);
             Assert.Contains("cell A", result[1]);
             Assert.Contains("<title>intro</title>", result[2]);
@@ -124,6 +124,16 @@ namespace MSOffice.Tests
                 "<w:p><w:pPr><w:sectPr><w:headerReference w:type=\"default\" r:id=\"rId4\"/><w:headerReference w:type=\"first\" r:id=\"rId4\"/></w:sectPr></w:pPr>" +
                 R("end of one") + "</w:p>" + P(R("section two")))[0];
             Assert.Matches("end of one<br />Header text<br />section two<br />Header text<br />", html);
+        }
+
+        [Fact]
+        public void ThumbnailStopsPastTheLimit()
+        {
+            string line = new string('x', 100);
+            string[] result = Convert(string.Concat(System.Linq.Enumerable.Repeat(P(R(line)), 30)) + P(R("last")));
+            Assert.Contains("last", result[0]);
+            Assert.DoesNotContain("last", result[1]);
+            Assert.InRange(result[1].Replace("\r", "").Replace("\n", "").Length, 1025, 1124);
         }
 
         [Fact]
