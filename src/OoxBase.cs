@@ -226,8 +226,26 @@ namespace MSOffice
         }
 
         /// <summary>
+        /// The part behind a relationship id of source, or null for none or an outside target.
+        /// </summary>
+        internal static PackagePart GetRelatedPart(Package pack, PackagePart source, string relId)
+        {
+            if (source == null || String.IsNullOrEmpty(relId) || !source.RelationshipExists(relId))
+            {
+                return null;
+            }
+            PackageRelationship pkgRel = source.GetRelationship(relId);
+            if (pkgRel.TargetMode == TargetMode.External)
+            {
+                return null;
+            }
+            return pack.GetPart(PackUriHelper.ResolvePartUri(pkgRel.SourceUri, pkgRel.TargetUri));
+        }
+
+        /// <summary>
         /// Copies a picture part into the work folder and returns its path there. An empty name
-        /// falls back to the name of the part.
+        /// falls back to the name of the part. FileMode.Create overwrites, so two pictures with
+        /// the same file name in one work space share a single file.
         /// </summary>
         protected string CopyToWorkSpace(PackagePart Part, string fileName)
         {

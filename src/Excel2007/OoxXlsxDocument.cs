@@ -235,7 +235,7 @@ namespace MSOffice.Excel2007
 		private void WriteDrawing(DrawingItem drawing, ref CustumHtmlTextWriter htmlWriter)
 		{
 			PackagePart sheetPart = document.GetSheetPart(currentSheet);
-			PackagePart drawingPart = GetRelatedPart(sheetPart, drawing.RelId);
+			PackagePart drawingPart = GetRelatedPart(_package, sheetPart, drawing.RelId);
 			if (drawingPart == null || fileMgr == null)
 			{
 				return;
@@ -249,7 +249,7 @@ namespace MSOffice.Excel2007
 			nsMgr.AddNamespace("r", "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
 			foreach (XmlNode embed in doc.SelectNodes("//xdr:pic/xdr:blipFill/a:blip/@r:embed", nsMgr))
 			{
-				PackagePart picPart = GetRelatedPart(drawingPart, embed.Value);
+				PackagePart picPart = GetRelatedPart(_package, drawingPart, embed.Value);
 				if (picPart != null)
 				{
 					htmlWriter.AddAttribute("src", CopyToWorkSpace(picPart, null));
@@ -258,20 +258,6 @@ namespace MSOffice.Excel2007
 					htmlWriter.WriteBreak();
 				}
 			}
-		}
-
-		private PackagePart GetRelatedPart(PackagePart source, string relId)
-		{
-			if (source == null || relId == null || !source.RelationshipExists(relId))
-			{
-				return null;
-			}
-			PackageRelationship pkgRel = source.GetRelationship(relId);
-			if (pkgRel.TargetMode == TargetMode.External)
-			{
-				return null;
-			}
-			return _package.GetPart(PackUriHelper.ResolvePartUri(pkgRel.SourceUri, pkgRel.TargetUri));
 		}
 	}
 }

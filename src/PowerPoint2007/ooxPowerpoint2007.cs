@@ -261,25 +261,8 @@ namespace MSOffice.PowerPoint2007
 				return;
 			}
 			PackagePart Part = document.GetPackage().GetPart(PartUri);
-			String picFileName = Path.GetFileName(Pic.FileName);
-			// An empty or missing descr falls back to the name of the image part.
-			if (String.IsNullOrEmpty(picFileName))
-			{
-				picFileName = Path.GetFileName(PartUri.ToString());
-			}
-			if (picFileName == null)
-			{
-				return;
-			}
-			//画像をワーク・スペースへコピー
-			string savePath = Path.Combine(fileMgr.GetWorkSpaceDir(FilePath), picFileName);
-			FileStream targetStream = null;
-			// FileMode.Create overwrites, so two pictures with the same file name in one work
-			// space share a single file.
-			using (targetStream = new FileStream(savePath, FileMode.Create, FileAccess.Write))
-			{
-				StreamController.CopyStream(Part.GetStream(), targetStream);
-			}
+			//画像をワーク・スペースへコピー (an empty or missing descr falls back to the part's name)
+			string savePath = CopyToWorkSpace(Part, Pic.FileName);
 			
 
 			//画像が貼り付けられているスライド中のサイズを取得

@@ -137,12 +137,7 @@ namespace MSOffice.Word2007
         /// </summary>
         public PackagePart GetPart(string relId)
         {
-            PackageRelationship rel = GetRelationship(relId);
-            if (rel == null || rel.TargetMode == TargetMode.External)
-            {
-                return null;
-            }
-            return pack.GetPart(PackUriHelper.ResolvePartUri(rel.SourceUri, rel.TargetUri));
+            return OoxBase.GetRelatedPart(pack, docPart, relId);
         }
 
         /// <summary>
