@@ -152,6 +152,10 @@ namespace MSOffice.Excel2007
 				if (htmlWriter.Thumbnail)
 				{
 					htmlWriter.WriteLine();
+					if (htmlWriter.WrittenCount > Thumbnail)
+					{
+						break;
+					}
 				}
 				else
 				{

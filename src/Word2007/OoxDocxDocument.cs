@@ -233,7 +233,14 @@ namespace MSOffice.Word2007
 				foreach (string text in document.GetDrawingTexts(Image.Id))
 				{
 					WriteString(text, null, ref htmlWriter);
-					htmlWriter.WriteBreak();
+					if (htmlWriter.Thumbnail)
+					{
+						htmlWriter.WriteLine();
+					}
+					else
+					{
+						htmlWriter.WriteBreak();
+					}
 				}
 				return;
 			}

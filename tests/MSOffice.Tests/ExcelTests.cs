@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Text.RegularExpressions;
 using MSOffice.Excel2007;
 using Xunit;
@@ -88,6 +89,16 @@ namespace MSOffice.Tests
         {
             string html = Convert("<row r=\"1\">" + C("A1", null, "<v>1</v>") + C("AA1", null, "<v>27</v>") + C("AB1", null, "<v>28</v>") + "</row>")[0];
             Assert.Contains("<tr><td>1</td>" + string.Concat(System.Linq.Enumerable.Repeat("<td>&nbsp;</td>", 25)) + "<td>27</td><td>28</td></tr>", html);
+        }
+
+        [Fact]
+        public void ThumbnailStopsAtTheRowThatPassesTheLimit()
+        {
+            string rows = string.Concat(Enumerable.Range(1, 100).Select(r => "<row r=\"" + r + "\">" + C("A" + r, null, "<v>" + new string('7', 50) + "</v>") + "</row>"));
+            string thumbnail = Convert(rows)[1];
+            Assert.DoesNotContain("Second", thumbnail);
+            // Each row counts 51 characters (the value and a tab): row 21 is the first past 1024.
+            Assert.Equal(21, Regex.Matches(thumbnail, "7{50}").Count);
         }
 
         [Fact]

@@ -10,7 +10,7 @@ namespace MSOffice.Tests
     {
         const string NS = "xmlns:w=\"http://schemas.openxmlformats.org/wordprocessingml/2006/main\" xmlns:r=\"" + TestPackage.R + "\" " +
             "xmlns:wp=\"http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing\" xmlns:a=\"http://schemas.openxmlformats.org/drawingml/2006/main\" " +
-            "xmlns:pic=\"http://schemas.openxmlformats.org/drawingml/2006/picture\"";
+            "xmlns:pic=\"http://schemas.openxmlformats.org/drawingml/2006/picture\" xmlns:dgm=\"http://schemas.openxmlformats.org/drawingml/2006/diagram\"";
 
         internal static string P(string content, int numId = 0)
         {
@@ -50,6 +50,9 @@ namespace MSOffice.Tests
             TestPackage.Rel(doc, "rId3", "image", "media/image1.png");
             TestPackage.Rel(doc, "rId4", "header", "header1.xml");
             TestPackage.Rel(doc, "rId5", "hyperlink", "javascript:alert(1)", true);
+            pkg.Part("/word/diagrams/data1.xml", "<dgm:dataModel " + NS + "><dgm:ptLst><dgm:pt><dgm:t><a:p><a:r><a:t>Plan</a:t></a:r></a:p></dgm:t></dgm:pt>" +
+                "<dgm:pt><dgm:t><a:p><a:r><a:t>Do &amp; check</a:t></a:r></a:p></dgm:t></dgm:pt></dgm:ptLst></dgm:dataModel>");
+            TestPackage.Rel(doc, "rId6", "diagramData", "diagrams/data1.xml");
             pkg.Save();
             return pkg;
         }
@@ -134,6 +137,14 @@ namespace MSOffice.Tests
             Assert.Contains("last", result[0]);
             Assert.DoesNotContain("last", result[1]);
             Assert.InRange(result[1].Replace("\r", "").Replace("\n", "").Length, 1025, 1124);
+        }
+
+        [Fact]
+        public void SmartArtTextsEndWithABreakInTheHtmlAndANewLineInTheThumbnail()
+        {
+            string[] result = Convert(P("<w:r><w:drawing><wp:inline><a:graphic><a:graphicData><dgm:relIds r:dm=\"rId6\"/></a:graphicData></a:graphic></wp:inline></w:drawing></w:r>"));
+            Assert.Contains("Plan<br />Do &amp; check<br />", result[0]);
+            Assert.Contains("Plan\nDo & check\n", result[1].Replace("\r", ""));
         }
 
         [Fact]
