@@ -54,16 +54,8 @@ namespace MSOffice.Tests
         {
             using (TestPackage pkg = CreateWorkbook(firstRows))
             {
-                OoxXlsxDocument doc = new OoxXlsxDocument();
-                Assert.True(doc.Open(pkg.Path));
-                string html = null, thumbnail = null, xml = null;
-                ulong length = 0;
-                doc.ToMemoryHtml(ref html, ref length);
-                doc.ToMemoryThumbnail(ref thumbnail, ref length);
-                doc.ToMemoryIndexXml(ref xml, "");
-                doc.Close();
-                doc.Cleanup();
-                return new string[] { Regex.Replace(html, "\\s*\n\\s*", ""), thumbnail, xml.Replace(pkg.Path, "FILE") };
+                string[] result = pkg.Convert(new OoxXlsxDocument());
+                return new string[] { Regex.Replace(result[0], "\\s*\n\\s*", ""), result[1], result[2].Replace(pkg.Path, "FILE") };
             }
         }
 

@@ -64,14 +64,8 @@ namespace MSOffice.Tests
                 OoxPptxDocument doc = new OoxPptxDocument();
                 int progress = 0;
                 doc.NotifyProgress += delegate(int current, int max) { progress = current; Assert.Equal(2, max); };
-                Assert.True(doc.Open(pkg.Path));
-                string html = null, thumbnail = null, xml = null;
-                ulong length = 0;
-                doc.ToMemoryHtml(ref html, ref length);
-                doc.ToMemoryThumbnail(ref thumbnail, ref length);
-                doc.ToMemoryIndexXml(ref xml, "http://search/");
-                doc.Close();
-                doc.Cleanup();
+                string[] result = pkg.Convert(doc, "http://search/");
+                string html = result[0], thumbnail = result[1], xml = result[2];
 
                 Assert.Equal(before, File.ReadAllBytes(pkg.Path));
                 Assert.Equal(2, progress);
@@ -164,14 +158,7 @@ namespace MSOffice.Tests
         {
             using (TestPackage pkg = CreatePresentation())
             {
-                OoxPptxDocument doc = new OoxPptxDocument();
-                Assert.True(doc.Open(pkg.Path));
-                string html = null;
-                ulong length = 0;
-                doc.ToMemoryHtml(ref html, ref length);
-                doc.Close();
-                doc.Cleanup();
-                return html;
+                return pkg.Convert(new OoxPptxDocument())[0];
             }
         }
     }

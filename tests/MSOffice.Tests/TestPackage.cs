@@ -52,6 +52,20 @@ namespace MSOffice.Tests
                 external ? TargetMode.External : TargetMode.Internal, R + "/" + type, id);
         }
 
+        /// <summary>Runs the converter on the saved package: its HTML, thumbnail and index XML.</summary>
+        public string[] Convert(IOox doc, string urlBase = "")
+        {
+            Xunit.Assert.True(doc.Open(Path));
+            string html = null, thumbnail = null, xml = null;
+            ulong length = 0;
+            doc.ToMemoryHtml(ref html, ref length);
+            doc.ToMemoryThumbnail(ref thumbnail, ref length);
+            doc.ToMemoryIndexXml(ref xml, urlBase);
+            doc.Close();
+            doc.Cleanup();
+            return new string[] { html, thumbnail, xml };
+        }
+
         public string Save()
         {
             package.Close();

@@ -64,16 +64,8 @@ namespace MSOffice.Tests
         {
             using (TestPackage pkg = CreateDocument(body))
             {
-                OoxDocxDocument doc = new OoxDocxDocument();
-                Assert.True(doc.Open(pkg.Path));
-                string html = null, thumbnail = null, xml = null;
-                ulong length = 0;
-                doc.ToMemoryHtml(ref html, ref length);
-                doc.ToMemoryThumbnail(ref thumbnail, ref length);
-                doc.ToMemoryIndexXml(ref xml, "");
-                doc.Close();
-                doc.Cleanup();
-                return new string[] { html, thumbnail, xml.Replace(pkg.Path, "FILE") };
+                string[] result = pkg.Convert(new OoxDocxDocument());
+                return new string[] { result[0], result[1], result[2].Replace(pkg.Path, "FILE") };
             }
         }
 
