@@ -24,17 +24,20 @@ namespace MSOffice.Excel2007
 
 		private bool Ready()
 		{
+			// A package left open by an earlier Open is closed first, and one that fails to load
+			// is closed again.
+			Close();
 			try
 			{
 				_package = Package.Open(FilePath, FileMode.Open, FileAccess.Read);
 				document = new ooxExcel(ref _package);
+				return document.LoadPackage();
 			}
 			catch
 			{
 				Close();
 				return false;
 			}
-			return document.LoadPackage();
 		}
 
 		[DispId(2)]
@@ -246,7 +249,8 @@ namespace MSOffice.Excel2007
 			}
 			XmlDocument doc = new XmlDocument();
 			doc.XmlResolver = null;
-			doc.Load(drawingPart.GetStream(FileMode.Open, FileAccess.Read));
+			using (Stream stream = drawingPart.GetStream(FileMode.Open, FileAccess.Read))
+				doc.Load(stream);
 			XmlNamespaceManager nsMgr = new XmlNamespaceManager(doc.NameTable);
 			nsMgr.AddNamespace("xdr", "http://schemas.openxmlformats.org/drawingml/2006/spreadsheetDrawing");
 			nsMgr.AddNamespace("a", "http://schemas.openxmlformats.org/drawingml/2006/main");

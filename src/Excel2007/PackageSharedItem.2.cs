@@ -15,8 +15,8 @@ namespace MSOffice.Excel2007
 
         /// <summary>
         /// Runs whose BuildRun returns false are dropped. With no w:r children, one run is added
-        /// only if a w:t element exists, and that run holds no text. The method always returns
-        /// true.
+        /// only if a w:t element exists, and that run reads the si's own w:t. The method always
+        /// returns true.
         /// </summary>
         public bool BuildSi(XmlNode SiNode, ref XmlNamespaceManager NsMgr)
         {
@@ -40,7 +40,7 @@ namespace MSOffice.Excel2007
                 run = new PackageRun(NsMgr);
 
                 XmlNode text_node = SiNode.SelectSingleNode("w:t",NsMgr);
-                if( text_node != null && text_node.NodeType == XmlNodeType.Element)
+                if( text_node != null && text_node.NodeType == XmlNodeType.Element && run.BuildRun(SiNode))
                 {
                     // 解析成功
                     RunList.Add(run);

@@ -25,13 +25,13 @@ namespace MSOffice.Excel2007
             }
             else
             {
-                // With no w:r children, a single run is added only when a w:t element exists, and
-                // BuildRun is never called for it.
+                // With no w:r children, a single run is added only when a w:t element exists; it
+                // reads the w:t of the si itself.
                 run = new PackageRun(NsMgr);
                 XmlNode sNode = SiNode.SelectSingleNode("w:t", NsMgr);
                 if (sNode != null)
                 {
-                    if (sNode.NodeType == XmlNodeType.Element)
+                    if (sNode.NodeType == XmlNodeType.Element && run.BuildRun(SiNode))
                         RunList.Add(run);
                 }
             }

@@ -67,7 +67,8 @@ namespace MSOffice.Excel2007
             // With no resolver, DTDs and external entities referenced by the part are not fetched
             // while loading.
             mdoc.XmlResolver = null;
-            mdoc.Load(docPart.GetStream(System.IO.FileMode.Open, System.IO.FileAccess.Read));
+            using (System.IO.Stream stream = docPart.GetStream(System.IO.FileMode.Open, System.IO.FileAccess.Read))
+                mdoc.Load(stream);
 
             // This manager maps prefix "x" to the main namespace and is reused for every sheet and
             // for the shared strings part, so all XPath queries there must use "x:".
@@ -146,7 +147,8 @@ namespace MSOffice.Excel2007
             // Find sheetData node
             XmlDocument doc = new XmlDocument();
             doc.XmlResolver = null;
-            doc.Load(SheetPart.GetStream(System.IO.FileMode.Open, System.IO.FileAccess.Read));
+            using (System.IO.Stream stream = SheetPart.GetStream(System.IO.FileMode.Open, System.IO.FileAccess.Read))
+                doc.Load(stream);
             XmlNode sheetnode = doc.SelectSingleNode("//x:worksheet", nsMgr);
             // A part whose root is not a main-namespace worksheet adds nothing, but the caller
             // still records it in SheetParts.
@@ -277,15 +279,17 @@ namespace MSOffice.Excel2007
         {
             XmlDocument doc = new XmlDocument();
             doc.XmlResolver = null;
-            doc.Load(ssPart.GetStream(System.IO.FileMode.Open, System.IO.FileAccess.Read));
+            using (System.IO.Stream stream = ssPart.GetStream(System.IO.FileMode.Open, System.IO.FileAccess.Read))
+                doc.Load(stream);
 
             SharedItem _item;
             XmlNodeList _siList = doc.SelectNodes("//x:si", nsmgr);
             foreach (XmlNode n in _siList)
             {
                 _item = new SharedItem();
-                if (_item.Build(n))
-                    SiList.Add(_item);
+                // An si without text is kept too, so that every later index still finds its own si.
+                _item.Build(n);
+                SiList.Add(_item);
             }
 
             return true;

@@ -15,9 +15,10 @@ namespace MSOffice.Tests
         }
 
         /// <summary>
-        /// Sheet "First": shared strings (one of them rich text), a number, a boolean, an inline
-        /// string, a formula string, a skipped cell (B1) and row (2), an external link (B3), a link
-        /// to the other sheet (C3) and a picture. Sheet "Second" holds A1 and B3, unlinked.
+        /// Sheet "First": shared strings (one rich text; the table also holds an si with no text),
+        /// a number, a boolean, an inline string, a formula string, a skipped cell (B1) and row (2),
+        /// an external link (B3), a link to the other sheet (C3) and a picture. Sheet "Second"
+        /// holds A1 and B3, unlinked.
         /// </summary>
         internal static TestPackage CreateWorkbook(string firstRows = null)
         {
@@ -28,13 +29,13 @@ namespace MSOffice.Tests
                 "<row r=\"1\">" + C("A1", "s", "<v>0</v>") + C("C1", "n", "<v>42.5</v>") + C("D1", "b", "<v>1</v>") +
                 C("E1", "inlineStr", "<is><t>inline &amp; text</t></is>") + "</row>" +
                 "<row r=\"3\">" + C("A3", "str", "<f>CONCATENATE(\"ab\",\"cd\")</f><v>abcd</v>") + C("B3", "s", "<v>1</v>") +
-                C("C3", "s", "<v>2</v>") + "</row>") +
+                C("C3", "s", "<v>3</v>") + "</row>") +
                 "</sheetData><drawing r:id=\"rId3\"/><hyperlinks><hyperlink ref=\"B3\" r:id=\"rId1\"/>" +
                 "<hyperlink ref=\"C3\" location=\"'Second'!A1\"/></hyperlinks></worksheet>");
-            var sheet2 = pkg.Part("/xl/worksheets/sheet2.xml", "<worksheet " + NS + "><sheetData><row r=\"1\">" + C("A1", "s", "<v>3</v>") +
+            var sheet2 = pkg.Part("/xl/worksheets/sheet2.xml", "<worksheet " + NS + "><sheetData><row r=\"1\">" + C("A1", "s", "<v>4</v>") +
                 "</row><row r=\"3\">" + C("B3", null, "<v>7</v>") + "</row></sheetData></worksheet>");
             var strings = pkg.Part("/xl/sharedStrings.xml", "<sst " + NS + "><si><t>Name &lt;x&gt;</t></si>" +
-                "<si><r><t>li</t></r><r><rPr><b/></rPr><t>nk</t></r></si><si><t>to second</t></si><si><t>On second</t></si></sst>");
+                "<si><r><t>li</t></r><r><rPr><b/></rPr><t>nk</t></r></si><si/><si><t>to second</t></si><si><t>On second</t></si></sst>");
             var drawing = pkg.Part("/xl/drawings/drawing1.xml", "<xdr:wsDr xmlns:xdr=\"http://schemas.openxmlformats.org/drawingml/2006/spreadsheetDrawing\" " +
                 "xmlns:a=\"http://schemas.openxmlformats.org/drawingml/2006/main\" xmlns:r=\"" + TestPackage.R + "\"><xdr:twoCellAnchor>" +
                 "<xdr:pic><xdr:blipFill><a:blip r:embed=\"rId1\"/></xdr:blipFill></xdr:pic></xdr:twoCellAnchor></xdr:wsDr>");
