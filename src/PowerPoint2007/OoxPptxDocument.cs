@@ -24,15 +24,18 @@ namespace MSOffice.PowerPoint2007
 		
 		
 		/// <summary>
-		/// Opens the package at FilePath and parses it; on an open or construction failure the
-		/// package is closed and cleared so a later Close has nothing left to release.
+		/// Opens the package at FilePath and parses it; on an open, construction or load failure
+		/// the package is closed and cleared so a later Close has nothing left to release.
 		/// </summary>
 		private bool Ready()
 		{
+			// A package left open by an earlier Open is closed first.
+			Close();
 			try
 			{
 				_package = Package.Open(FilePath, FileMode.Open);
 				document = new ooxPowerpoint(ref _package);
+				return document.LoadPackage();
 			}
 			catch
 			{
@@ -43,8 +46,6 @@ namespace MSOffice.PowerPoint2007
 				}
 				return false;
 			}
-			// Exceptions thrown while loading slides are not caught here and reach the COM caller.
-			return document.LoadPackage();
 		}
 		
 		[DispId(1)]
@@ -287,19 +288,20 @@ namespace MSOffice.PowerPoint2007
 			
 			// Falls back to the last segment of the part URI when the picture has no usable file
 			// name.
-			if (PictureFileName == null)
+			if (String.IsNullOrEmpty(PictureFileName))
 			{
 				PictureFileName = Path.GetFileName(picUri.ToString());
 			}
-			if (PictureFileName == null) return;
+			if (String.IsNullOrEmpty(PictureFileName)) return;
 			// Pictures with the same file name on different slides overwrite each other in the
 			// workspace directory.
 			string PictureFilePath = Path.Combine(fileMgr.GetWorkSpaceDir(FilePath), PictureFileName);
 			
 			// 画像
 			FileStream fOutputStream = null ;
+			using (Stream picStream = picPart.GetStream())
 			using(fOutputStream = new FileStream(PictureFilePath, FileMode.Create, FileAccess.Write))
-				StreamController.CopyStream(picPart.GetStream(), fOutputStream);
+				StreamController.CopyStream(picStream, fOutputStream);
 			
 			// 画像サイズ
 			int PicWidth = 0 , PicHeight = 0;
@@ -315,7 +317,8 @@ namespace MSOffice.PowerPoint2007
 					PackagePart layoutPackPart = document.GetPackage().GetPart(layoutUri);
 					XmlDocument layoutDoc = new XmlDocument();
 					layoutDoc.XmlResolver = null;
-					layoutDoc.Load(layoutPackPart.GetStream(FileMode.Open, FileAccess.Read));
+					using (Stream layoutStream = layoutPackPart.GetStream(FileMode.Open, FileAccess.Read))
+						layoutDoc.Load(layoutStream);
 					XmlNamespaceManager layoutNsmgr = new XmlNamespaceManager(layoutDoc.NameTable);
 					layoutNsmgr.AddNamespace("a", "http://schemas.openxmlformats.org/drawingml/2006/main");
 					layoutNsmgr.AddNamespace("p", "http://schemas.openxmlformats.org/presentationml/2006/main");

@@ -46,7 +46,8 @@ namespace MSOffice.PowerPoint2007
 			
 			XmlDocument xmlDoc = new XmlDocument();
 			xmlDoc.XmlResolver = null;
-			xmlDoc.Load(officeDocument.GetStream(FileMode.Open, FileAccess.Read));
+			using (Stream stream = officeDocument.GetStream(FileMode.Open, FileAccess.Read))
+				xmlDoc.Load(stream);
 			
 			XmlNamespaceManager xmlNsMgr = new XmlNamespaceManager(xmlDoc.NameTable);
 			string xmlnsSlides = @"http://schemas.openxmlformats.org/presentationml/2006/main";
@@ -90,7 +91,8 @@ namespace MSOffice.PowerPoint2007
 		{
 			XmlDocument SlideDataDoc = new XmlDocument();
 			SlideDataDoc.XmlResolver = null;
-			SlideDataDoc.Load(SlidePart.GetStream(FileMode.Open, FileAccess.Read));
+			using (Stream stream = SlidePart.GetStream(FileMode.Open, FileAccess.Read))
+				SlideDataDoc.Load(stream);
 			
 			// Only the first spTree is read; the namespace manager built for presentation.xml is
 			// reused for slide parts.

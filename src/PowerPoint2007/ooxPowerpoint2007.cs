@@ -40,6 +40,8 @@ namespace MSOffice.PowerPoint2007
 
 		private bool Ready()
 		{
+			// A package left open by an earlier Open is closed first.
+			Close();
 			try
 			{
 				//パッケージを開く
@@ -48,22 +50,21 @@ namespace MSOffice.PowerPoint2007
 				//PowerPointデータへ
 				document = new ooxPowerpoint(ref _package);
 
+				//Packageのロード
+				return document.LoadPackage();
 			}
 			catch
 			{
 				//パッケージを閉じる
 				if (_package != null)
 				{
-					// The package is closed and cleared on failure, so Close and a later Open do
-					// not see a half-opened package.
+					// The package is closed and cleared on failure, loading included, so Close and
+					// a later Open do not see a half-opened package.
 					_package.Close();
 					_package = null;
 				}
 				return false;
 			}
-
-			//Packageのロード
-			return document.LoadPackage();
 		}
 
 		[DispId(2)]
@@ -279,7 +280,8 @@ namespace MSOffice.PowerPoint2007
 					PackagePart LayoutPart = document.GetPackage().GetPart(uriLayout);
 					XmlDocument LayoutDoc = new XmlDocument();
 					LayoutDoc.XmlResolver = null;
-					LayoutDoc.Load(LayoutPart.GetStream(FileMode.Open, FileAccess.Read));
+					using (Stream stream = LayoutPart.GetStream(FileMode.Open, FileAccess.Read))
+						LayoutDoc.Load(stream);
 					XmlNamespaceManager nsMgrLayout = new XmlNamespaceManager(LayoutDoc.NameTable);
 					nsMgrLayout.AddNamespace("a", @"http://schemas.openxmlformats.org/drawingml/2006/main");
 					nsMgrLayout.AddNamespace("p", @"http://schemas.openxmlformats.org/presentationml/2006/main");
@@ -560,7 +562,8 @@ namespace MSOffice.PowerPoint2007
 			// A null resolver stops external resources named in the XML from being fetched while
 			// loading.
 			doc.XmlResolver = null;
-			doc.Load(mainPart.GetStream(FileMode.Open, FileAccess.Read));
+			using (Stream stream = mainPart.GetStream(FileMode.Open, FileAccess.Read))
+				doc.Load(stream);
 
 			//名前空間を追加
 			XmlNamespaceManager nsm = new XmlNamespaceManager(doc.NameTable);
@@ -615,7 +618,8 @@ namespace MSOffice.PowerPoint2007
 		{
 			XmlDocument doc = new XmlDocument();
 			doc.XmlResolver = null;
-			doc.Load(SlidePart.GetStream(FileMode.Open, FileAccess.Read));
+			using (Stream stream = SlidePart.GetStream(FileMode.Open, FileAccess.Read))
+				doc.Load(stream);
 
 			//スライドのシェイプツリー
 			XmlNode spTreeNode = doc.SelectSingleNode("//p:spTree", nsm);

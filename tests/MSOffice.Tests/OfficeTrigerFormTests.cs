@@ -58,7 +58,7 @@ namespace MSOffice.Tests
                     empty.Part("/ppt/presentation.xml", "<x/>");
                     form.FilePathBox.Text = empty.Save();
                     form.Convert();
-                    Assert.StartsWith("Error", form.StatusLabel.Text);
+                    Assert.StartsWith("Cannot open", form.StatusLabel.Text);
                 }
                 Assert.Equal("", form.HtmlBox.Text);
             }
