@@ -59,10 +59,9 @@ namespace MSOffice.Word2007
 			ParseAttribute(BookmarkNode.Attributes);
 
 			// –‹·‚³—pƒuƒbƒNƒ}[ƒNs
-			if(InnerRun.BuildRun(BookmarkNode.SelectSingleNode("w:r", NameSpaceMgr)))
+			if(!InnerRun.BuildRun(BookmarkNode.SelectSingleNode("w:r", NameSpaceMgr)))
 			{
-				// A successful parse discards the run, so only a bookmark with no w:r keeps an
-				// empty InnerRun.
+				// Only a bookmark with a w:r keeps its run; without one the bookmark is empty.
 				InnerRun = null;
 			}
 

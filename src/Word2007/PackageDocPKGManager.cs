@@ -95,7 +95,8 @@ namespace MSOffice.Word2007
         {
             XmlDocument doc = new XmlDocument();
             doc.XmlResolver = null;
-            doc.Load(part.GetStream(FileMode.Open, FileAccess.Read));
+            using (Stream stream = part.GetStream(FileMode.Open, FileAccess.Read))
+                doc.Load(stream);
             return doc;
         }
 
@@ -674,8 +675,13 @@ namespace MSOffice.Word2007
 
         public bool Build(XmlNode EmbObjectNode)
         {
-            // Only the first o:OLEObject descendant is read.
+            // Only the first o:OLEObject descendant is read; an object without one (a control or
+            // a plain shape) is not kept.
             XmlNode oleObject = EmbObjectNode.SelectSingleNode(".//o:OLEObject", NameSpaceMgr);
+            if (oleObject == null)
+            {
+                return false;
+            }
             oleObjData.SetAttributes(oleObject.Attributes);
 
             return true;
@@ -845,7 +851,7 @@ namespace MSOffice.Word2007
                 InnerRun = new PackageRun(NameSpaceMgr);
             }
             ParseAttribute(BookmarkNode.Attributes);
-            if (InnerRun.BuildRun(BookmarkNode.SelectSingleNode("w:r", NameSpaceMgr)))
+            if (!InnerRun.BuildRun(BookmarkNode.SelectSingleNode("w:r", NameSpaceMgr)))
             {
                 InnerRun = null;
             }

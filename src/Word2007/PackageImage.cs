@@ -132,9 +132,9 @@ namespace MSOffice.Word2007
 
 				// wmf‚Ìê‡‚Í–³Ž‹
 				string ext = System.IO.Path.GetExtension(this.FileName);
-				// The compare is case-sensitive, so ".WMF" is not skipped. A missing descr gives a
-				// null FileName, GetExtension returns null and the image is kept.
-				if (ext == ".wmf") return false;
+				// The compare ignores case, so ".WMF" is skipped too. A missing descr gives a null
+				// FileName, GetExtension returns null and the image is kept.
+				if (String.Equals(ext, ".wmf", StringComparison.OrdinalIgnoreCase)) return false;
 				
 
 				// ‰æ‘œ‚Ì‘å‚«‚³

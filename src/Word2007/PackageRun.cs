@@ -123,8 +123,8 @@ namespace MSOffice.Word2007
 		}
 
 		/// <summary>
-		/// The chain is else-if, so only the first match is stored: a bold run never has its
-		/// italic, font or size recorded. Always returns true.
+		/// Each element is tested on its own, so a bold run keeps its italic, font and size too.
+		/// Always returns true.
 		/// </summary>
 		public bool BuildAttribute(XmlNode AttrNode)
 		{
@@ -134,32 +134,32 @@ namespace MSOffice.Word2007
 			{
 				format.Bold = true;
 			}
-			else if (AttrNode.SelectSingleNode("w:i", NameSpaceMgr) != null)
+			if (AttrNode.SelectSingleNode("w:i", NameSpaceMgr) != null)
 			{
 				format.Italic = true;
 			}
-			else if (AttrNode.SelectSingleNode("w:u", NameSpaceMgr) != null)
+			if (AttrNode.SelectSingleNode("w:u", NameSpaceMgr) != null)
 			{
 				format.UnderLine = true;
 			}
-			else if (AttrNode.SelectSingleNode("w:strike", NameSpaceMgr) != null ||
+			if (AttrNode.SelectSingleNode("w:strike", NameSpaceMgr) != null ||
 					AttrNode.SelectSingleNode("w:dstrike", NameSpaceMgr) != null)
 			{
 				format.Strikeout = true;
 			}
-			else if ((valNode = AttrNode.SelectSingleNode("w:rFonts/@w:ascii", NameSpaceMgr)) != null)
+			if ((valNode = AttrNode.SelectSingleNode("w:rFonts/@w:ascii", NameSpaceMgr)) != null)
 			{
 				font.Ascii = valNode.Value;
 			}
-			else if ((valNode = AttrNode.SelectSingleNode("w:rFonts/@w:hint", NameSpaceMgr)) != null)
+			if ((valNode = AttrNode.SelectSingleNode("w:rFonts/@w:hint", NameSpaceMgr)) != null)
 			{
 				font.Hint = valNode.Value;
 			}
-			else if ((valNode = AttrNode.SelectSingleNode("w:rFonts/@w:hAnsi", NameSpaceMgr)) != null)
+			if ((valNode = AttrNode.SelectSingleNode("w:rFonts/@w:hAnsi", NameSpaceMgr)) != null)
 			{
 				font.Ansi = valNode.Value;
 			}
-			else if ((valNode = AttrNode.SelectSingleNode("w:sz/@w:val", NameSpaceMgr)) != null)
+			if ((valNode = AttrNode.SelectSingleNode("w:sz/@w:val", NameSpaceMgr)) != null)
 			{
 				// w:sz is in half-points, so "24" is stored as 24.0 (12 pt). double.Parse uses the
 				// current culture and throws on bad input.

@@ -73,7 +73,8 @@ namespace MSOffice.Tests
         public void ConvertsDocumentToHtmlThumbnailAndIndex()
         {
             string[] result = Convert(
-                P("<w:bookmarkStart w:id=\"0\" w:name=\"intro\"/>" + R("Bold &lt;b&gt;", "<w:b/>") + R(" it", "<w:i/>") + R(" un", "<w:u w:val=\"single\"/>")) +
+                P("<w:bookmarkStart w:id=\"0\" w:name=\"intro\"/>" + R("Bold &lt;b&gt;", "<w:b/>") + R(" it", "<w:i/>") + R(" un", "<w:u w:val=\"single\"/>") +
+                "<w:r><w:object><w:control r:id=\"rId9\"/></w:object></w:r>") +
                 P("<w:hyperlink r:id=\"rId2\">" + R("external") + "</w:hyperlink>" + "<w:hyperlink w:anchor=\"intro\">" + R("back") + "</w:hyperlink>") +
                 P(R("bullet"), 1) + P(R("number"), 2) +
                 "<w:tbl><w:tr><w:tc><w:tcPr><w:tcW w:w=\"1500\"/></w:tcPr>" + P(R("cell A")) + "</w:tc><w:tc>" + P("") + "</w:tc></w:tr></w:tbl>" +
