@@ -4,7 +4,7 @@ namespace MSOffice
 {
     /// <summary>
     /// Lines are buffered in memory. The file is written only when the finalizer runs, so output
-    /// appears only after garbage collection.
+    /// appears only after garbage collection; a file that can't be written is skipped.
     /// </summary>
     class DebuggerWriter
     {
@@ -19,12 +19,18 @@ namespace MSOffice
         }
         private void Finally()
         {
-            using (FileStream fs = new FileStream(debOutFile, System.IO.FileMode.OpenOrCreate))
+            try
             {
-                using (StreamWriter sr = new StreamWriter(fs))
+                using (FileStream fs = new FileStream(debOutFile, System.IO.FileMode.Create))
                 {
-                    sr.Write(sw.ToString());
+                    using (StreamWriter sr = new StreamWriter(fs))
+                    {
+                        sr.Write(sw.ToString());
+                    }
                 }
+            }
+            catch
+            {
             }
         }
         public void Write(string writeString)

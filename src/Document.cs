@@ -34,7 +34,8 @@ namespace MSOffice
     class DebuggerWriter
     {
         /// <summary>
-        /// The buffered text reaches this file only when the finalizer runs.
+        /// The buffered text reaches this file only when the finalizer runs; a file that can't be
+        /// written is skipped.
         /// </summary>
         private string debOutFile = @"C:\Users\sample_user\Desktop\deb.txt";
         private StringWriter sw = new StringWriter();
@@ -50,12 +51,18 @@ namespace MSOffice
 
         private void Finally()
         {
-            using (FileStream fs = new FileStream(debOutFile, FileMode.OpenOrCreate))
+            try
             {
-                using (StreamWriter writer = new StreamWriter(fs))
+                using (FileStream fs = new FileStream(debOutFile, FileMode.Create))
                 {
-                    writer.Write(sw.ToString());
+                    using (StreamWriter writer = new StreamWriter(fs))
+                    {
+                        writer.Write(sw.ToString());
+                    }
                 }
+            }
+            catch
+            {
             }
         }
 

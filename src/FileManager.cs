@@ -37,7 +37,8 @@ namespace MSOffice
         /// </summary>
         public string CreateWorkSpace(string SourceFilePath)
         {
-            Random rnd = new Random();
+            // Seeded from a new Guid: two workspaces made in one clock tick get their own names.
+            Random rnd = new Random(Guid.NewGuid().GetHashCode());
             string WorkSpaceName = "ksofc_" + rnd.Next().ToString();
             workerDir = Path.Combine(workerRootDir, WorkSpaceName);
             Directory.CreateDirectory(workerDir);
@@ -59,8 +60,8 @@ namespace MSOffice
             return CreateWorkSpace(SourceFilePath);
         }
         /// <summary>
-        /// Deletes every workspace folder created so far, including its contents. Folders already
-        /// gone are skipped.
+        /// Deletes every workspace folder created so far, including its contents, and forgets
+        /// them, so a later GetWorkSpaceDir creates a new one. Folders already gone are skipped.
         /// </summary>
         public void DeleteWorkSpace()
         {
@@ -72,6 +73,7 @@ namespace MSOffice
                 }
             }
             workPaths.Clear();
+            fmDict.Clear();
         }
     }
 }

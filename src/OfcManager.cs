@@ -59,8 +59,8 @@ namespace MSOffice
         /// コンストラクター
         public OfcManager(string ofcDir)
         {
-            // All work paths are fixed here from the temp folder. Converted lies inside
-            // ofc_inFiles.
+            // The work paths start under the temp folder; SetWorkDirectory moves them. Converted
+            // lies inside ofc_inFiles.
             workerDir = Path.GetTempPath();
             ofcDirPath = ofcDir;
 
@@ -91,13 +91,16 @@ namespace MSOffice
         }
 
         /// <summary>
-        /// Ignored unless newDir already exists.
+        /// Ignored unless newDir already exists. The work, log and output folders move under it.
         /// </summary>
         public void SetWorkDirectory(string newDir)
         {
             if (Directory.Exists(newDir))
             {
                 workerDir = newDir;
+                ofcFilesPath = Path.Combine(workerDir, ofcFilesName);
+                ofcLogsPath = Path.Combine(workerDir, ofcLogsName);
+                ofcDestPathTemp = Path.Combine(ofcFilesPath, ofcConvName);
             }
         }
 
@@ -279,8 +282,8 @@ namespace MSOffice
 
         /// <summary>
         /// Matches by substring of the name without its extension, so "a" also matches "data.docx",
-        /// and the last match in the listing wins. Returns empty if the folder is missing or
-        /// nothing matches.
+        /// and the last match in the listing wins. Only the file name is searched, not the folders
+        /// above it. Returns empty if the folder is missing or nothing matches.
         /// </summary>
         public string GetConvertedFilePath(string target)
         {
@@ -297,7 +300,7 @@ namespace MSOffice
 
             foreach (string file in files)
             {
-                if (file.IndexOf(name) >= 0)
+                if (Path.GetFileName(file).IndexOf(name) >= 0)
                 {
                     ret = file;
                 }

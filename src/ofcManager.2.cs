@@ -26,8 +26,8 @@ namespace MSOffice
 		string workerDir = String.Empty;
 
 		/// <summary>
-		/// The work folder is fixed here from the system temp path; SetWorkDirectory later changes
-		/// workerDir but not the paths built from it.
+		/// The work folder starts at the system temp path; SetWorkDirectory later moves it and the
+		/// paths built from it.
 		/// </summary>
 		public OfcManager(string ofcDir)
 		{
@@ -75,6 +75,9 @@ namespace MSOffice
 			if (Directory.Exists(newDir))
 			{
 				workerDir = newDir;
+				ofcFilesPath = Path.Combine(workerDir, ofcFilesName);
+				ofcLogsPath = Path.Combine(workerDir, ofcLogsName);
+				ofcDestPathTemp = Path.Combine(ofcFilesPath, ofcConvName);
 			}
 		}
 
@@ -188,9 +191,9 @@ namespace MSOffice
 						process.StartInfo.WorkingDirectory = ofcDirPath;
 						if (process.Start())
 						{
-							// Waits at most 60 s; on timeout the method still returns true and the
-							// converted file may not yet exist.
-							process.WaitForExit((int)(60 * 1000));
+							// Waits at most 60 s; on timeout the method returns false and leaves the
+							// input file in place.
+							if (!process.WaitForExit((int)(60 * 1000))) return false;
 						}
 					}
 					catch
@@ -200,7 +203,7 @@ namespace MSOffice
 				}
 			}
 
-			// Set only when the converter was started or failed to start without an exception.
+			// Set only when the converter finished in time or failed to start without an exception.
 			targetFilePath = convFilePath;
 
 			if (File.Exists(inFile))
@@ -216,9 +219,9 @@ namespace MSOffice
 		/// <returns>‚µ‚½‚Ü‚¤‚È‚çtrue</returns>
 		public bool IsSupportFile(string FilePath)
 		{
-			string ext = Path.GetExtension(FilePath);
+			string ext = Path.GetExtension(FilePath).ToLower();
 
-			// Case-sensitive ordinal-like compare, so ".DOC" is rejected.
+			// Lower-cased first, so ".DOC" is taken as well.
 			return ext.CompareTo(".doc") == 0 ||
 					ext.CompareTo(".xls") == 0 ||
 					ext.CompareTo(".xlt") == 0 ||
@@ -245,9 +248,9 @@ namespace MSOffice
 
 			foreach (string path in convPath)
 			{
-				// Substring match on the full path; with several matches the last listed wins, and
+				// Substring match on the file name; with several matches the last listed wins, and
 				// a short name can match an unrelated file.
-				if (path.IndexOf(tmpRoot) >= 0) ret = path;
+				if (Path.GetFileName(path).IndexOf(tmpRoot) >= 0) ret = path;
 			}
 
 			// Empty when nothing matched or the output folder is missing.

@@ -61,5 +61,17 @@ namespace MSOffice.Tests
             }
             Assert.False(Directory.Exists(Path.Combine(Path.GetTempPath(), "ofc_inFiles")));
         }
+
+        [Fact]
+        public void ConvertedFileIsFoundByItsNameNotByItsFolders()
+        {
+            string converted = Path.Combine(Path.GetTempPath(), "ofc_inFiles", "Converted");
+            Directory.CreateDirectory(converted);
+            File.WriteAllText(Path.Combine(converted, "report.xlsx"), "");
+            OfcManager ofc = new OfcManager(OfcDir);
+            Assert.Equal("", ofc.GetConvertedFilePath("Converted.doc"));
+            Assert.EndsWith("report.xlsx", ofc.GetConvertedFilePath("report.xls"));
+            ofc.DeleteWorkSpace();
+        }
     }
 }

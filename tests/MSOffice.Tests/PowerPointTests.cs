@@ -151,6 +151,7 @@ namespace MSOffice.Tests
                 doc.Cleanup();
                 Assert.False(File.Exists(picture));
                 Assert.False(Directory.Exists(Path.GetDirectoryName(picture)));
+                Assert.Contains("<img", pkg.Convert(doc)[0]);
             }
         }
 
