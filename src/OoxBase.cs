@@ -125,6 +125,25 @@ namespace MSOffice
         }
 
         /// <summary>
+        /// Opens the package at FilePath read-only and loads it with load. A package left open by an
+        /// earlier Open is closed first, and one that fails to open or load is closed again.
+        /// </summary>
+        protected bool OpenPackage(Func<bool> load)
+        {
+            Close();
+            try
+            {
+                _package = Package.Open(FilePath, FileMode.Open, FileAccess.Read);
+                return load();
+            }
+            catch
+            {
+                Close();
+                return false;
+            }
+        }
+
+        /// <summary>
         /// Sets FilePath: an old binary file is read from the copy that ofc.exe converted.
         /// </summary>
         protected bool OpenPath(string path)

@@ -40,31 +40,15 @@ namespace MSOffice.PowerPoint2007
 
 		private bool Ready()
 		{
-			// A package left open by an earlier Open is closed first.
-			Close();
-			try
+			//パッケージを開く (OpenPackage closes it again when opening or loading fails)
+			return OpenPackage(delegate
 			{
-				//パッケージを開く
-				_package = Package.Open(FilePath, FileMode.Open, FileAccess.Read);
-
 				//PowerPointデータへ
 				document = new ooxPowerpoint(ref _package);
 
 				//Packageのロード
 				return document.LoadPackage();
-			}
-			catch
-			{
-				//パッケージを閉じる
-				if (_package != null)
-				{
-					// The package is closed and cleared on failure, loading included, so Close and
-					// a later Open do not see a half-opened package.
-					_package.Close();
-					_package = null;
-				}
-				return false;
-			}
+			});
 		}
 
 		[DispId(2)]

@@ -22,20 +22,11 @@ namespace MSOffice.Word2007
 
 		private bool Ready()
 		{
-			// A package left open by an earlier Open is closed first, and one that fails to load
-			// is closed again.
-			Close();
-			try
+			return OpenPackage(delegate
 			{
-				_package = Package.Open(FilePath, FileMode.Open, FileAccess.Read);
 				document = new PackageDocPKGManager(ref _package);
 				return document.LoadPackage();
-			}
-			catch
-			{
-				Close();
-				return false;
-			}
+			});
 		}
 
 		[DispId(2)]
