@@ -24,10 +24,10 @@ namespace MSOffice
         public MSOfficeXmlItem()
         {
         }
-        public MSOfficeXmlItem(string t, string l)
+        public MSOfficeXmlItem(string title, string link)
         {
-            Title = t;
-            Link = l;
+            Title = title;
+            Link = link;
         }
     }
 

@@ -17,7 +17,7 @@ namespace MSOffice
         }
         private string workerRootDir = string.Empty;
         private string workerDir = string.Empty;
-        private Dictionary<string/*SourceFilePath*/, string/*WorkerDir*/> fmDict = new Dictionary<string,string>();
+        private Dictionary<string/*SourceFilePath*/, string/*WorkerDir*/> workSpaceDirs = new Dictionary<string,string>();
         private List<string> workPaths = new List<string>();
 
         public FileManager(string UrlBase)
@@ -28,7 +28,6 @@ namespace MSOffice
         }
         private void StandByDirectory()
         {
-            Directory.Exists(this.UrlBase);
             workerRootDir = UrlBase;
         }
         /// <summary>
@@ -47,13 +46,13 @@ namespace MSOffice
 
             // Dictionary.Add throws ArgumentException when the source path is already registered.
             // GetWorkSpaceDir checks for it first.
-            fmDict.Add(SourceFilePath, workerDir);
+            workSpaceDirs.Add(SourceFilePath, workerDir);
             return workerDir;
         }
         public string GetWorkSpaceDir(string SourceFilePath)
         {
             string ret;
-            if (fmDict.TryGetValue(SourceFilePath, out ret))
+            if (workSpaceDirs.TryGetValue(SourceFilePath, out ret))
             {
                 return ret;
             }
@@ -73,7 +72,7 @@ namespace MSOffice
                 }
             }
             workPaths.Clear();
-            fmDict.Clear();
+            workSpaceDirs.Clear();
         }
     }
 }

@@ -33,10 +33,10 @@ namespace MSOffice
 
         }
 
-        public MSOfficeXmlItem(String t, String l)
+        public MSOfficeXmlItem(String title, String link)
         {
-            Title = t;
-            Link = l;
+            Title = title;
+            Link = link;
         }
 
     }

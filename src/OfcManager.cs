@@ -46,10 +46,10 @@ namespace MSOffice
         private string ofcLogsPath = String.Empty;
 
         // 変換後ファイルを格納する場所へのフルパス
-        private string ofcDestPathTemp = String.Empty;
+        private string ofcDestPathTemplate = String.Empty;
 
         // 変換元ファイルのパステンプレート
-        private string ofcSourcePathTemp = String.Empty;
+        private string ofcSourcePathTemplate = String.Empty;
 
         private string targetFilePath = String.Empty;
 
@@ -68,7 +68,7 @@ namespace MSOffice
             ofcIniPath = Path.Combine(ofcDirPath, ofcIniName);
             ofcFilesPath = Path.Combine(workerDir, ofcFilesName);
             ofcLogsPath = Path.Combine(workerDir, ofcLogsName);
-            ofcDestPathTemp = Path.Combine(ofcFilesPath, ofcConvName);
+            ofcDestPathTemplate = Path.Combine(ofcFilesPath, ofcConvName);
         }
 
         public bool ExistOfc()
@@ -100,14 +100,14 @@ namespace MSOffice
                 workerDir = newDir;
                 ofcFilesPath = Path.Combine(workerDir, ofcFilesName);
                 ofcLogsPath = Path.Combine(workerDir, ofcLogsName);
-                ofcDestPathTemp = Path.Combine(ofcFilesPath, ofcConvName);
+                ofcDestPathTemplate = Path.Combine(ofcFilesPath, ofcConvName);
             }
         }
 
         /// <summary>
         /// Returns n copies of "*\"; for n = 3 this is "*\*\*\".
         /// </summary>
-        private string makeSPT(int n)
+        private string MakeSourcePathTemplate(int n)
         {
             string s = String.Empty;
             for (int i = n; i > 0; i--)
@@ -124,9 +124,9 @@ namespace MSOffice
         /// </summary>
         public bool CreateOfcIni()
         {
-            int n = ofcDestPathTemp.Split('\\').Length;
-            ofcSourcePathTemp = makeSPT(n);
-            bool isTrue = true;
+            int n = ofcDestPathTemplate.Split('\\').Length;
+            ofcSourcePathTemplate = MakeSourcePathTemplate(n);
+            bool succeeded = true;
 
             try
             {
@@ -143,13 +143,13 @@ namespace MSOffice
 
                     //[ConversionInfo]
                     sw.WriteLine("[ConversionInfo]");
-                    sw.WriteLine("SourcePathTemplate={0}", ofcSourcePathTemp);
-                    sw.WriteLine("DestinationPathTemplate={0}", ofcDestPathTemp);
+                    sw.WriteLine("SourcePathTemplate={0}", ofcSourcePathTemplate);
+                    sw.WriteLine("DestinationPathTemplate={0}", ofcDestPathTemplate);
                 }
             } catch{
-                isTrue = false;
+                succeeded = false;
             }
-            return isTrue;
+            return succeeded;
         }
 
         /// <summary>
@@ -201,7 +201,7 @@ namespace MSOffice
 
             if (! CreateDirectory(ofcLogsPath) || 
                 ! CreateDirectory(ofcFilesPath) ||
-                ! CreateDirectory(ofcDestPathTemp))
+                ! CreateDirectory(ofcDestPathTemplate))
             {
                 return false;
             }
@@ -264,15 +264,15 @@ namespace MSOffice
         {
             // Lower-casing makes the match case-insensitive. A path without an extension yields an
             // empty string and is rejected.
-            string Extention = Path.GetExtension(FilePath).ToLower();
+            string extension = Path.GetExtension(FilePath).ToLower();
 
-            if (Extention.CompareTo(".doc") == 0 || // word 97-2003
-                Extention.CompareTo(".xls") == 0 || // excel 97-2003
-                Extention.CompareTo(".xlt") == 0 || // excel template 97-2003
-                Extention.CompareTo(".xla") == 0 || // excel addin 97-2003
-                Extention.CompareTo(".ppt") == 0 || // powerpoint 97-2003
-                Extention.CompareTo(".pot") == 0 || // powerpoint template 97-2003
-                Extention.CompareTo(".pps") == 0    // powerpoint show 97-2003
+            if (extension.CompareTo(".doc") == 0 || // word 97-2003
+                extension.CompareTo(".xls") == 0 || // excel 97-2003
+                extension.CompareTo(".xlt") == 0 || // excel template 97-2003
+                extension.CompareTo(".xla") == 0 || // excel addin 97-2003
+                extension.CompareTo(".ppt") == 0 || // powerpoint 97-2003
+                extension.CompareTo(".pot") == 0 || // powerpoint template 97-2003
+                extension.CompareTo(".pps") == 0    // powerpoint show 97-2003
                 )
             {
                 return true;
@@ -290,13 +290,13 @@ namespace MSOffice
             string ret = String.Empty;
             string name = Path.GetFileNameWithoutExtension(target);
 
-            if (!Directory.Exists(ofcDestPathTemp))
+            if (!Directory.Exists(ofcDestPathTemplate))
             {
                 return string.Empty;
             }
 
             // 変換先ディレクトリ以下のファイル列挙
-            string[] files = Directory.GetFiles(ofcDestPathTemp);
+            string[] files = Directory.GetFiles(ofcDestPathTemplate);
 
             foreach (string file in files)
             {

@@ -87,7 +87,7 @@ namespace MSOffice
             if (ofcMgr == null)
             {
                 //ファイル管理
-                ofcMgr = new MSOffice.OfcManager(OfcDir);
+                ofcMgr = new OfcManager(OfcDir);
             }
             //ワークスペースを削除
             ofcMgr.DeleteWorkSpace();
@@ -151,7 +151,7 @@ namespace MSOffice
             //ファイル管理
             if (ofcMgr == null)
             {
-                ofcMgr = new MSOffice.OfcManager(OfcDir);
+                ofcMgr = new OfcManager(OfcDir);
             }
 
             //OOXML ファイルの場合は OfcDir に変換先ファイルがないか検索
@@ -181,7 +181,7 @@ namespace MSOffice
 
         protected static bool IsScriptTarget(string target)
         {
-            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+            StringBuilder sb = new StringBuilder();
             // Characters at or below a space, such as whitespace and control characters, are
             // dropped before the comparison. This way "java script:x" and " JavaScript:x" are both
             // caught.

@@ -13,7 +13,7 @@ namespace MSOffice
 
             int size = 0;
             // Copies until Read returns 0, writing only the bytes each read actually returned.
-            while ((size = source.Read(buffer, 0, 4096)) > 0)
+            while ((size = source.Read(buffer, 0, buffer.Length)) > 0)
             {
                 target.Write(buffer, 0, size);
             }

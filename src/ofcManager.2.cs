@@ -20,8 +20,8 @@ namespace MSOffice
 		string ofcIniPath = String.Empty;
 		string ofcFilesPath = String.Empty;
 		string ofcLogsPath = String.Empty;
-		string ofcDestPathTemp = String.Empty;
-		string ofcSourcePathTemp = String.Empty;
+		string ofcDestPathTemplate = String.Empty;
+		string ofcSourcePathTemplate = String.Empty;
 		string targetFilePath = String.Empty;
 		string workerDir = String.Empty;
 
@@ -38,7 +38,7 @@ namespace MSOffice
 			ofcIniPath = Path.Combine(ofcDirPath, ofcIniName);
 			ofcFilesPath = Path.Combine(workerDir, ofcFilesName);
 			ofcLogsPath = Path.Combine(workerDir, ofcLogsName);
-			ofcDestPathTemp = Path.Combine(ofcFilesPath, ofcConvName);
+			ofcDestPathTemplate = Path.Combine(ofcFilesPath, ofcConvName);
 		}
 
 		/// <summary>
@@ -77,14 +77,14 @@ namespace MSOffice
 				workerDir = newDir;
 				ofcFilesPath = Path.Combine(workerDir, ofcFilesName);
 				ofcLogsPath = Path.Combine(workerDir, ofcLogsName);
-				ofcDestPathTemp = Path.Combine(ofcFilesPath, ofcConvName);
+				ofcDestPathTemplate = Path.Combine(ofcFilesPath, ofcConvName);
 			}
 		}
 
 		/// <summary>
 		/// ofc.ini‚Ìì¬
 		/// </summary>
-		string makeSPT(int n)
+		string MakeSourcePathTemplate(int n)
 		{
 			string tmpl = String.Empty;
 			for(int i = n; i > 0; i--)
@@ -97,8 +97,8 @@ namespace MSOffice
 		{
 			// The source template needs one wildcard per part of the destination path, so
 			// converted files land in one flat folder.
-			int n = ofcDestPathTemp.Split('\\').Length;
-			ofcSourcePathTemp = makeSPT(n);
+			int n = ofcDestPathTemplate.Split('\\').Length;
+			ofcSourcePathTemplate = MakeSourcePathTemplate(n);
 
 			bool status = true;
 
@@ -116,8 +116,8 @@ namespace MSOffice
 					sw.WriteLine("[FoldersToConvert]");
 					sw.WriteLine("fldr={0}", ofcFilesPath);
 					sw.WriteLine("[ConversionInfo]");
-					sw.WriteLine("SourcePathTemplate={0}", ofcSourcePathTemp);
-					sw.WriteLine("DestinationPathTemplate={0}", ofcDestPathTemp);
+					sw.WriteLine("SourcePathTemplate={0}", ofcSourcePathTemplate);
+					sw.WriteLine("DestinationPathTemplate={0}", ofcDestPathTemplate);
 				}
 			}
 			catch
@@ -127,13 +127,13 @@ namespace MSOffice
 			return status;
 		}
 
-		public void ErrorReport(string a, string b)
+		public void ErrorReport(string firstLine, string secondLine)
 		{
 			// Overwrites the converter ini with the two lines, replacing the settings file.
 			using (StreamWriter sw = new StreamWriter(ofcIniPath, false, System.Text.Encoding.GetEncoding(932)))
 			{
-				sw.WriteLine(a);
-				sw.WriteLine(b);
+				sw.WriteLine(firstLine);
+				sw.WriteLine(secondLine);
 			}
 		}
 
@@ -162,7 +162,7 @@ namespace MSOffice
 			// started below.
 			if (!CreateOfcIni() || !File.Exists(ofcIniPath)) return false;
 
-			if (!CreateDirectory(ofcLogsPath) || !CreateDirectory(ofcFilesPath) || !CreateDirectory(ofcDestPathTemp))
+			if (!CreateDirectory(ofcLogsPath) || !CreateDirectory(ofcFilesPath) || !CreateDirectory(ofcDestPathTemplate))
 				return false;
 
 			// ’Ç‰Á
@@ -239,18 +239,18 @@ namespace MSOffice
 		{
 			string ret = String.Empty;
 			// •¶ŒÉŒn‚Ì”Ä‚¢Stringb
-			string tmpRoot = Path.GetFileNameWithoutExtension(target);
+			string name = Path.GetFileNameWithoutExtension(target);
 
 			// –{–³‚¯‚êš’´‹}
-			if (!Directory.Exists(ofcDestPathTemp)) return String.Empty;
+			if (!Directory.Exists(ofcDestPathTemplate)) return String.Empty;
 
-			string[] convPath = Directory.GetFiles(ofcDestPathTemp);
+			string[] convPath = Directory.GetFiles(ofcDestPathTemplate);
 
 			foreach (string path in convPath)
 			{
 				// Substring match on the file name; with several matches the last listed wins, and
 				// a short name can match an unrelated file.
-				if (Path.GetFileName(path).IndexOf(tmpRoot) >= 0) ret = path;
+				if (Path.GetFileName(path).IndexOf(name) >= 0) ret = path;
 			}
 
 			// Empty when nothing matched or the output folder is missing.
