@@ -11,7 +11,7 @@ namespace MSOffice.Excel2007
         /// Set to Number by the constructor and changed only when a "t" attribute holds one of the
         /// known codes.
         /// </summary>
-        public CellDataType cdType;
+        public CellDataType DataType;
 
         private string address;
         public string Address
@@ -27,36 +27,36 @@ namespace MSOffice.Excel2007
             set { text = value; }
         }
 
-        public CellData clData = new CellData();
+        public CellData Data = new CellData();
 
         public Cell()
         {
             Type = ExlPackageItemType.Cell;
-            cdType = CellDataType.Number;
+            DataType = CellDataType.Number;
         }
 
         /// <summary>
-        /// Unknown codes leave cdType as it was, so a cell without a matching "t" stays Number.
+        /// Unknown codes leave DataType as it was, so a cell without a matching "t" stays Number.
         /// </summary>
         private void ParseType( string t)
         {
             if (t == "b")
-                cdType = CellDataType.Boolean;
+                DataType = CellDataType.Boolean;
             else if (t == "e")
-                cdType = CellDataType.Error;
+                DataType = CellDataType.Error;
             else if (t == "inlineStr")
-                cdType = CellDataType.InlineString;
+                DataType = CellDataType.InlineString;
             else if (t == "n")
-                cdType = CellDataType.Number;
+                DataType = CellDataType.Number;
             else if (t == "s")
-                cdType = CellDataType.SharedString;
+                DataType = CellDataType.SharedString;
             else if (t == "str")
-                cdType = CellDataType.String;
+                DataType = CellDataType.String;
         }
 
         /// <summary>
         /// Takes the type from "t" and the address from "r", such as "B3". The result comes only
-        /// from clData.ParseCellData, because reading the attributes cannot fail.
+        /// from Data.ParseCellData, because reading the attributes cannot fail.
         /// </summary>
         public bool Build(System.Xml.XmlNode CellNode)
         {
@@ -68,7 +68,7 @@ namespace MSOffice.Excel2007
                     Address = att.Value;
             }
 
-            return clData.ParseCellData(CellNode);
+            return Data.ParseCellData(CellNode);
         }
     }
 }

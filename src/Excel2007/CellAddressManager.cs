@@ -40,8 +40,8 @@ namespace MSOffice.Excel2007
         {
             // Only the row is compared because every non-digit, including the column letters, is
             // dropped. Parse throws when no digits remain.
-            System.Text.RegularExpressions.Regex x = new System.Text.RegularExpressions.Regex("[^0-9]+", System.Text.RegularExpressions.RegexOptions.Singleline);
-            string rowstr = x.Replace(address, "");
+            System.Text.RegularExpressions.Regex nonDigits = new System.Text.RegularExpressions.Regex("[^0-9]+", System.Text.RegularExpressions.RegexOptions.Singleline);
+            string rowstr = nonDigits.Replace(address, "");
             int row = Int32.Parse(rowstr);
 
             return row.CompareTo(RowIdx);

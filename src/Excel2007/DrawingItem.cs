@@ -11,11 +11,11 @@ namespace MSOffice.Excel2007
         /// <summary>
         /// The relationship ID is only stored here. The image it points to is looked up elsewhere.
         /// </summary>
-        private string r_id;       //!< Drawingタグが参照するID
+        private string relId;       //!< Drawingタグが参照するID
         public string RelId
         {
-            set { r_id = value; }
-            get { return r_id; }
+            set { relId = value; }
+            get { return relId; }
         }
 
         public DrawingItem()

@@ -161,18 +161,18 @@ namespace MSOffice.Excel2007
 
 		private string CellText(Cell cell)
 		{
-			switch (cell.cdType)
+			switch (cell.DataType)
 			{
 				case CellDataType.SharedString:
 					int index;
-					SharedItem item = int.TryParse(cell.clData.Value, out index) ? document.ssMgr.IndexToSharedItem(index) : null;
+					SharedItem item = int.TryParse(cell.Data.Value, out index) ? document.SharedStrings.IndexToSharedItem(index) : null;
 					return item == null ? null : item.Text;
 				case CellDataType.InlineString:
-					return cell.clData.RichText;
+					return cell.Data.RichText;
 				case CellDataType.Boolean:
-					return cell.clData.Value == "1" ? "TRUE" : "FALSE";
+					return cell.Data.Value == "1" ? "TRUE" : "FALSE";
 				default:
-					return cell.clData.Value;
+					return cell.Data.Value;
 			}
 		}
 

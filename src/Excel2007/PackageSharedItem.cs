@@ -13,10 +13,10 @@ namespace MSOffice.Excel2007
         private PackageRun run;
         public bool BuildSi(XmlNode SiNode, ref XmlNamespaceManager NsMgr)
         {
-            XmlNodeList pList = SiNode.SelectNodes("w:r", NsMgr);
-            if (pList.Count > 0)
+            XmlNodeList runNodes = SiNode.SelectNodes("w:r", NsMgr);
+            if (runNodes.Count > 0)
             {
-                foreach (XmlNode n in pList)
+                foreach (XmlNode n in runNodes)
                 {
                     run = new PackageRun(NsMgr);
                     if (run.BuildRun(n))
@@ -28,10 +28,10 @@ namespace MSOffice.Excel2007
                 // With no w:r children, a single run is added only when a w:t element exists; it
                 // reads the w:t of the si itself.
                 run = new PackageRun(NsMgr);
-                XmlNode sNode = SiNode.SelectSingleNode("w:t", NsMgr);
-                if (sNode != null)
+                XmlNode textNode = SiNode.SelectSingleNode("w:t", NsMgr);
+                if (textNode != null)
                 {
-                    if (sNode.NodeType == XmlNodeType.Element && run.BuildRun(SiNode))
+                    if (textNode.NodeType == XmlNodeType.Element && run.BuildRun(SiNode))
                         RunList.Add(run);
                 }
             }

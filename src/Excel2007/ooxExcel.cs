@@ -23,7 +23,7 @@ namespace MSOffice.Excel2007
         private Package pack;
 
         public XmlNamespaceManager NsMgr;
-        public SharedStringManager ssMgr = new SharedStringManager();
+        public SharedStringManager SharedStrings = new SharedStringManager();
         public List<PackageSharedItem> SiList = new List<PackageSharedItem>();
 
         private List<PackagePart> SheetParts = new List<PackagePart>();
@@ -63,47 +63,47 @@ namespace MSOffice.Excel2007
             }
 
             // Parse the main document to extract the sheet list 
-            XmlDocument mdoc = new XmlDocument();
+            XmlDocument workbookDoc = new XmlDocument();
             // With no resolver, DTDs and external entities referenced by the part are not fetched
             // while loading.
-            mdoc.XmlResolver = null;
+            workbookDoc.XmlResolver = null;
             using (System.IO.Stream stream = docPart.GetStream(System.IO.FileMode.Open, System.IO.FileAccess.Read))
-                mdoc.Load(stream);
+                workbookDoc.Load(stream);
 
             // This manager maps prefix "x" to the main namespace and is reused for every sheet and
             // for the shared strings part, so all XPath queries there must use "x:".
-            XmlNamespaceManager nsMgr = new XmlNamespaceManager(mdoc.NameTable); 
-            string nstr1 = "http://schemas.openxmlformats.org/spreadsheetml/2006/main"; 
-            nsMgr.AddNamespace("x", nstr1);
+            XmlNamespaceManager nsMgr = new XmlNamespaceManager(workbookDoc.NameTable); 
+            string mainNamespace = "http://schemas.openxmlformats.org/spreadsheetml/2006/main"; 
+            nsMgr.AddNamespace("x", mainNamespace);
 
             string SheetName = string.Empty;
 
-            string _Id = string.Empty;
+            string relId = string.Empty;
             // Sheets are visited in workbook order. A sheet is kept only when it has both a name
             // and an r:id that resolves, so SheetParts can be shorter than this list.
-            XmlNodeList slist = mdoc.SelectNodes("//x:sheet", nsMgr);
-            foreach (XmlNode snode in slist)
+            XmlNodeList sheetNodes = workbookDoc.SelectNodes("//x:sheet", nsMgr);
+            foreach (XmlNode sheetNode in sheetNodes)
             {
                 // Reset for each sheet so a missing attribute never takes the previous sheet's
                 // value.
                 SheetName = string.Empty;
-                _Id = string.Empty;
-                foreach (XmlAttribute attr in snode.Attributes)
+                relId = string.Empty;
+                foreach (XmlAttribute attr in sheetNode.Attributes)
                 {
                     if (attr.Name == "name")
                         SheetName = attr.Value;
                     // Matched by qualified name, so the relationship id is found only when the
                     // workbook writes it with the prefix "r".
                     if (attr.Name == "r:id")
-                        _Id = attr.Value;
+                        relId = attr.Value;
                 }
-                if (_Id != string.Empty && SheetName != string.Empty)
+                if (relId != string.Empty && SheetName != string.Empty)
                 {
-                    PackageRelationship packr;
-                    if ((packr = docPart.GetRelationship(_Id)) != null)
+                    PackageRelationship sheetRel;
+                    if ((sheetRel = docPart.GetRelationship(relId)) != null)
                     {
-                        Uri pathuri = PackUriHelper.ResolvePartUri(packr.SourceUri, packr.TargetUri);
-                        sheetPart = pack.GetPart(pathuri);
+                        Uri sheetUri = PackUriHelper.ResolvePartUri(sheetRel.SourceUri, sheetRel.TargetUri);
+                        sheetPart = pack.GetPart(sheetUri);
                         // Every sheet appends to the shared Items and Links lists. SheetData and the
                         // links keep the sheet name; a drawing follows the SheetData of its sheet.
                         ParseSheet(SheetName, sheetPart, nsMgr);
@@ -113,26 +113,26 @@ namespace MSOffice.Excel2007
                 }
             }
 
-            PackagePart spart = null;
+            PackagePart sharedStringsPart = null;
 
-            string documentRelationshipType2 = "http://schemas.openxmlformats.org/officeDocument/2006/relationships/sharedStrings";
+            string sharedStringsRelationshipType = "http://schemas.openxmlformats.org/officeDocument/2006/relationships/sharedStrings";
             // The shared strings relationship belongs to the workbook part, not to the package
             // root.
-            foreach (System.IO.Packaging.PackageRelationship relationship in docPart.GetRelationshipsByType(documentRelationshipType2))
+            foreach (System.IO.Packaging.PackageRelationship relationship in docPart.GetRelationshipsByType(sharedStringsRelationshipType))
             {
                 //Resolve partUri from the relative Uri. 
                 partUri = PackUriHelper.ResolvePartUri(relationship.SourceUri, relationship.TargetUri);
-                spart = pack.GetPart(partUri);
+                sharedStringsPart = pack.GetPart(partUri);
 
                 // Here we expect a single relationship pointing to the shared strings part. 
                 break;
             }
 
-            // Without a shared strings part, ssMgr stays empty and every index lookup returns
-            // null.
-            if (spart != null)
+            // Without a shared strings part, SharedStrings stays empty and every index lookup
+            // returns null.
+            if (sharedStringsPart != null)
             {
-                ssMgr.Build(spart, nsMgr);
+                SharedStrings.Build(sharedStringsPart, nsMgr);
             }
 
             return true;
@@ -160,16 +160,16 @@ namespace MSOffice.Excel2007
                 // default namespace.
                 if (n.Name == "sheetData")
                 {
-                    SheetData pkgsheetdata = new SheetData(SheetName);
-                    pkgsheetdata.Build(n);
-                    Items.Add(pkgsheetdata);
+                    SheetData sheetData = new SheetData(SheetName);
+                    sheetData.Build(n);
+                    Items.Add(sheetData);
                 }
                 else if (n.Name == "drawing")
                 {
-                    DrawingItem item_drawing = new DrawingItem();
+                    DrawingItem drawing = new DrawingItem();
                     // DrawingItem.Build always returns true, so every drawing element is kept.
-                    if(item_drawing.Build(n))
-                        Items.Add(item_drawing);
+                    if(drawing.Build(n))
+                        Items.Add(drawing);
                 }
             }
             XmlNodeList hlinkList = doc.SelectNodes("//x:hyperlink", nsMgr);
@@ -248,11 +248,11 @@ namespace MSOffice.Excel2007
                 }
                 else if (child.Name == "r")
                 {
-                    foreach(XmlNode _t in child.ChildNodes)
+                    foreach(XmlNode runChild in child.ChildNodes)
                     {
-                        if (_t.Name == "t")
+                        if (runChild.Name == "t")
                         {
-                            this.Text += _t.InnerText;
+                            this.Text += runChild.InnerText;
                             break;
                         }
                     }
@@ -282,14 +282,14 @@ namespace MSOffice.Excel2007
             using (System.IO.Stream stream = ssPart.GetStream(System.IO.FileMode.Open, System.IO.FileAccess.Read))
                 doc.Load(stream);
 
-            SharedItem _item;
-            XmlNodeList _siList = doc.SelectNodes("//x:si", nsmgr);
-            foreach (XmlNode n in _siList)
+            SharedItem item;
+            XmlNodeList siNodes = doc.SelectNodes("//x:si", nsmgr);
+            foreach (XmlNode n in siNodes)
             {
-                _item = new SharedItem();
+                item = new SharedItem();
                 // An si without text is kept too, so that every later index still finds its own si.
-                _item.Build(n);
-                SiList.Add(_item);
+                item.Build(n);
+                SiList.Add(item);
             }
 
             return true;
@@ -307,15 +307,15 @@ namespace MSOffice.Excel2007
 
     class SheetData : PackageItem
     {
-        private string shtname = string.Empty;
+        private string sheetName = string.Empty;
         /// <summary>
         /// Meaningful only after Build; true when no row was kept.
         /// </summary>
         public bool Empty;
         public string SheetName
         {
-            get { return shtname; }
-            set { shtname = value; }
+            get { return sheetName; }
+            set { sheetName = value; }
         }
         public List<PackageItem> Rows = new List<PackageItem>();
         public bool OutPut = true;
@@ -341,7 +341,7 @@ namespace MSOffice.Excel2007
                 }
             }
 
-            Empty = Rows.Count == 0 ? true : false;
+            Empty = Rows.Count == 0;
             return true;
         }
     }
@@ -423,7 +423,7 @@ namespace MSOffice.Excel2007
 
     class Cell : PackageItem
     {
-        public CellDataType cdType;
+        public CellDataType DataType;
         private string address;
         private string text;
         public string Address
@@ -437,14 +437,14 @@ namespace MSOffice.Excel2007
             set { text = value; }
         }
 
-        public CellData clData = new CellData();
+        public CellData Data = new CellData();
 
         public Cell()
         {
             Type = ExlPackageItemType.Cell;
             // Number is also the type when the t attribute is absent or holds a value ParseType
             // does not list.
-            cdType = CellDataType.Number;
+            DataType = CellDataType.Number;
         }
 
         private void ParseType(string t)
@@ -452,22 +452,22 @@ namespace MSOffice.Excel2007
             switch(t)
             {
                 case "b":
-                    this.cdType = CellDataType.Boolean;
+                    this.DataType = CellDataType.Boolean;
                     break;
                 case "e":
-                    this.cdType = CellDataType.Error;
+                    this.DataType = CellDataType.Error;
                     break;
                 case "inlineStr":
-                    this.cdType = CellDataType.InlineString;
+                    this.DataType = CellDataType.InlineString;
                     break;
                 case "n":
-                    this.cdType = CellDataType.Number;
+                    this.DataType = CellDataType.Number;
                     break;
                 case "s":
-                    this.cdType = CellDataType.SharedString;
+                    this.DataType = CellDataType.SharedString;
                     break;
                 case "str":
-                    this.cdType = CellDataType.String;
+                    this.DataType = CellDataType.String;
                     break;
             }
         }
@@ -482,19 +482,19 @@ namespace MSOffice.Excel2007
                     this.Address = attr.Value; 
             }
 
-            return clData.ParseCellData(CellNode);
+            return Data.ParseCellData(CellNode);
 
         }
     }
 
     class DrawingItem : PackageItem
     {
-        private string r_id;
+        private string relId;
 
         public string RelId
         {
-            get { return r_id; }
-            set { r_id = value; }
+            get { return relId; }
+            set { relId = value; }
         }
 
         public DrawingItem()
