@@ -421,7 +421,7 @@ namespace MSOffice.PowerPoint2007
 			{
 				if (TextItem.Type == PackageItem.PptPackageItemType.Text)
 				{
-					WriteText((PackageText)TextItem, Run.iAttribute,  ref htmlWriter);
+					WriteText((PackageText)TextItem, Run.Property,  ref htmlWriter);
 				}
 			}
 		}

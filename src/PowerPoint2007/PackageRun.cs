@@ -15,7 +15,7 @@ namespace MSOffice.PowerPoint2007
 			}
 			private set{}
 		}
-		public RunProperty iAttribute;
+		public RunProperty Property;
 		public System.Collections.Generic.List<PackageItem> Items = new System.Collections.Generic.List<PackageItem>();
 		public PackageRun():base(){ this.Type = PptPackageItemType.Run;
 		}
@@ -35,10 +35,10 @@ namespace MSOffice.PowerPoint2007
 					text.Text = WalkNode.InnerText;
 					Items.Add(text);
 				}
-				else if (iAttribute == null && WalkNode.Name == "a:rPr")
+				else if (Property == null && WalkNode.Name == "a:rPr")
 				{
-					iAttribute = new RunProperty();
-					iAttribute.BuildAttribute(WalkNode);
+					Property = new RunProperty();
+					Property.BuildAttribute(WalkNode);
 				}
 			}
 			return true;

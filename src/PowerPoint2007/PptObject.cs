@@ -228,8 +228,8 @@ namespace MSOffice.PowerPoint2007
     /// </summary>
     class Slide : PackageItem
     {
-        private int sno;
-        public int SlideNumber { set { sno = value; } get { return sno; } }
+        private int slideNumber;
+        public int SlideNumber { set { slideNumber = value; } get { return slideNumber; } }
 
         public List<PackageItem> Items = new List<PackageItem>();
 
@@ -270,7 +270,7 @@ namespace MSOffice.PowerPoint2007
 
     class PackageRun : PackageItem
     {
-        public RunProperty iAttribute;
+        public RunProperty Property;
         public List<PackageItem> Items = new List<PackageItem>();
 
 
@@ -292,17 +292,17 @@ namespace MSOffice.PowerPoint2007
                 {
                     PackageText PkgText = new PackageText();
                     PkgText.Text = node.InnerText;
-                    if (iAttribute != null)
+                    if (Property != null)
                     {
-                        PkgText.CharFormat = iAttribute.Format;
-                        PkgText.RelId = iAttribute.RelId;
+                        PkgText.CharFormat = Property.Format;
+                        PkgText.RelId = Property.RelId;
                     }
                     Items.Add(PkgText);
                 }
-                else if ((iAttribute == null) && (node.Name == "a:rPr"))
+                else if ((Property == null) && (node.Name == "a:rPr"))
                 {
-                    iAttribute = new RunProperty();
-                    iAttribute.BuildAttribute(node);
+                    Property = new RunProperty();
+                    Property.BuildAttribute(node);
                 }
             }
             return true;
@@ -321,8 +321,7 @@ namespace MSOffice.PowerPoint2007
                 {
                     if (item.Type == PptPackageItemType.Text)
                     {
-                        string s = (item as PackageText).Text;
-                        return s;
+                        return ((PackageText)item).Text;
                     }
                 }
                 return String.Empty;
@@ -517,8 +516,7 @@ namespace MSOffice.PowerPoint2007
         /// </summary>
         private int TwipsToPixel(int Twips)
         {
-            int iTwips = Twips / 15;
-            return iTwips;
+            return Twips / 15;
         }
 
         /// <summary>
@@ -535,7 +533,7 @@ namespace MSOffice.PowerPoint2007
                     {
                         if (attr.Name == "a:w")
                         {
-                            Width = TwipsToPixel(Int32.Parse(attr.Value)); // Change to Pixcel from Twips
+                            Width = TwipsToPixel(Int32.Parse(attr.Value)); // Change to Pixel from Twips
                             return true;
                         }
                     }

@@ -5,9 +5,9 @@ namespace MSOffice.PowerPoint2007
 {
 	class Slide: PackageItem
 	{
-		private int sno;
+		private int slideNumber;
 		public int SlideNumber
-		{ get { return sno; } set { sno = value; } }
+		{ get { return slideNumber; } set { slideNumber = value; } }
 		
 		public List<PackageItem> Items = new List<PackageItem>();
 		

@@ -55,12 +55,12 @@ namespace MSOffice.PowerPoint2007
 			// Slide Id リストを取得する
 			XmlNodeList slideIdList = xmlDoc.SelectNodes(@"//p:sldId", xmlNsMgr);
 			
-			int sno = 0;
+			int slideNumber = 0;
 			foreach (XmlNode slideIdNode in slideIdList)
 			{
-				// sno counts every sldId node, so slide numbers stay in presentation order even
-				// when a relationship is missing.
-				sno++;
+				// slideNumber counts every sldId node, so slide numbers stay in presentation order
+				// even when a relationship is missing.
+				slideNumber++;
 				foreach (XmlAttribute attr in slideIdNode.Attributes)
 				{
 					// Matches the qualified attribute name, so the relationship prefix must be
@@ -73,7 +73,7 @@ namespace MSOffice.PowerPoint2007
 							Uri slideUri = PackUriHelper.ResolvePartUri(rel.SourceUri, rel.TargetUri);
 							slidePackagePart = pack.GetPart(slideUri);
 							Slide s = new Slide();
-							s.SlideNumber = sno;
+							s.SlideNumber = slideNumber;
 							ParseSlide(slidePackagePart, xmlNsMgr, ref s);
 							Slides.Add(s);
 							// SlideParts is added in step with Slides, so an index into one is

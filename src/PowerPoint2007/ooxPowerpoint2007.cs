@@ -75,9 +75,9 @@ namespace MSOffice.PowerPoint2007
 					if (fileMgr == null)
 					{
 						//ファイル管理
-						fileMgr = new MSOffice.FileManager(UrlBase);
+						fileMgr = new FileManager(UrlBase);
 					}
-					htmlWriter.Title = String.Format("{0}", Path.GetFileName(FilePath));	//ミスリーディングのおそれ
+					htmlWriter.Title = Path.GetFileName(FilePath);	//ミスリーディングのおそれ
 					htmlWriter.Charset = "shift-jis";
 					htmlWriter.WriteBeforeBody();
 					{
@@ -526,17 +526,16 @@ namespace MSOffice.PowerPoint2007
 		{
 			//パッケージのパートを取得
 			PackagePart mainPart = null;
-			PackagePart packagePart = null;
 			Uri oDocumentUri = null;
 
 			//ドキュメント本体Part
 			string strRelType =  @"http://schemas.openxmlformats.org/officeDocument/2006/relationships/officeDocument";
 
 			//対象となるパートを取得
-			foreach (PackageRelationship prs in pack.GetRelationshipsByType(strRelType))
+			foreach (PackageRelationship rel in pack.GetRelationshipsByType(strRelType))
 			{
 				// Only the first officeDocument relationship is used.
-				oDocumentUri = PackUriHelper.ResolvePartUri(prs.SourceUri, prs.TargetUri);
+				oDocumentUri = PackUriHelper.ResolvePartUri(rel.SourceUri, rel.TargetUri);
 				mainPart = pack.GetPart(oDocumentUri);
 				break;
 			}
@@ -557,13 +556,13 @@ namespace MSOffice.PowerPoint2007
 			nsm.AddNamespace("p" , pNsPresentation);
 
 			//現在参照中のスライド番号
-			int cSlideIndex = 0;
+			int slideNumber = 0;
 
 			foreach (XmlNode sldNode in doc.SelectNodes("//p:sldId",nsm))
 			{
 				// The index is counted for every sldId, even one whose relationship is missing.
 				// SlideNumber can then skip values, while SlideParts stays dense.
-				cSlideIndex++;
+				slideNumber++;
 				foreach (XmlAttribute att in sldNode.Attributes)
 				{
 					// Only an attribute literally named "r:id" is used, so another prefix bound to
@@ -571,18 +570,18 @@ namespace MSOffice.PowerPoint2007
 					if (att.Name == "r:id")	//基本的にOfficeXMLなのでr:id属性のみ対応する
 					{
 						//リレーションシップ
-						PackageRelationship rsl = mainPart.GetRelationship(att.Value);
-						if (rsl != null)
+						PackageRelationship slideRel = mainPart.GetRelationship(att.Value);
+						if (slideRel != null)
 						{
 							//パートURI解決
-							Uri partUri = PackUriHelper.ResolvePartUri(rsl.SourceUri, rsl.TargetUri);
+							Uri partUri = PackUriHelper.ResolvePartUri(slideRel.SourceUri, slideRel.TargetUri);
 
 							//パート
 							PackagePart slidePart = pack.GetPart(partUri);
 
 							Slide sld = new Slide();
 							//スライド番号を代入
-							sld.SlideNumber = cSlideIndex;
+							sld.SlideNumber = slideNumber;
 							ParseSlide(slidePart, nsm, ref sld);
 
 							// Slides and SlideParts are appended together, so the same index
