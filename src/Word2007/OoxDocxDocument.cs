@@ -136,14 +136,14 @@ namespace MSOffice.Word2007
 		{
 			SetList(NumberingType.None, ref htmlWriter);
 			List<string> written = new List<string>();
-			foreach (PackageHeaderFooter haf in Section.HAFs)
+			foreach (PackageHeaderFooter headerFooter in Section.HeaderFooters)
 			{
-				if (haf.Id == null || written.Contains(haf.Id))
+				if (headerFooter.Id == null || written.Contains(headerFooter.Id))
 				{
 					continue;
 				}
-				written.Add(haf.Id);
-				foreach (PackageParagraph para in document.GetHeaderFooter(haf.Id))
+				written.Add(headerFooter.Id);
+				foreach (PackageParagraph para in document.GetHeaderFooter(headerFooter.Id))
 				{
 					WriteParagraph(para, ref htmlWriter);
 				}

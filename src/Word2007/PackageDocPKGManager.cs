@@ -363,7 +363,7 @@ namespace MSOffice.Word2007
                 if (iter.Name == "w:numPr")
                 {
                     // A later w:numPr in the same w:pPr replaces the earlier one.
-                    NumPr = new MSOffice.Word2007.NumberingProperty();
+                    NumPr = new NumberingProperty();
                     NumPr.Build(iter);
                 }
                 else if (iter.Name == "w:sectPr")
@@ -909,7 +909,7 @@ namespace MSOffice.Word2007
 
     class PackageSection
     {
-        public List<PackageHeaderFooter> HAFs = new List<PackageHeaderFooter>();
+        public List<PackageHeaderFooter> HeaderFooters = new List<PackageHeaderFooter>();
 
         private int _sectionCount;
         public int SectionCount
@@ -929,10 +929,10 @@ namespace MSOffice.Word2007
             {
                 if (iter.Name == "w:headerReference" || iter.Name == "w:footerReference")
                 {
-                    PackageHeaderFooter HeaderFooter = new PackageHeaderFooter();
-                    if (HeaderFooter.Build(iter))
+                    PackageHeaderFooter headerFooter = new PackageHeaderFooter();
+                    if (headerFooter.Build(iter))
                     {
-                        HAFs.Add(HeaderFooter);
+                        HeaderFooters.Add(headerFooter);
                     }
                 }
             }
@@ -997,7 +997,7 @@ namespace MSOffice.Word2007
     class PackageRun : PackageItem
     {
         public List<PackageItem> Items = new List<PackageItem>();
-        public RunProperty iAttribute;
+        public RunProperty Property;
         public XmlNamespaceManager NameSpaceMgr;
 
         public string InnerText
@@ -1040,12 +1040,12 @@ namespace MSOffice.Word2007
                 {
                     PackageText pkgText = new PackageText();
                     pkgText.Text = Node.InnerText;
-                    if (iAttribute != null)
+                    if (Property != null)
                     {
                         // Every text item of the run shares this same PackageCharFormat instance.
                         // Changing it through one item changes all of them. Without w:rPr,
                         // CharFormat is not set here.
-                        pkgText.CharFormat = iAttribute.CharFormat;
+                        pkgText.CharFormat = Property.CharFormat;
                     }
                     Items.Add(pkgText);
                 }
@@ -1086,16 +1086,16 @@ namespace MSOffice.Word2007
         }
 
         /// <summary>
-        /// Returns false and leaves iAttribute as it was when the run has no w:rPr.
+        /// Returns false and leaves Property as it was when the run has no w:rPr.
         /// </summary>
         public bool BuildInlineAttribute(XmlNode RunNode)
         {
             bool ret = false;
-            XmlNode RunProperty = RunNode.SelectSingleNode("w:rPr", NameSpaceMgr);
-            if (RunProperty != null)
+            XmlNode rPrNode = RunNode.SelectSingleNode("w:rPr", NameSpaceMgr);
+            if (rPrNode != null)
             {
-                iAttribute = new RunProperty(NameSpaceMgr);
-                ret = iAttribute.BuildAttribute(RunProperty);
+                Property = new RunProperty(NameSpaceMgr);
+                ret = Property.BuildAttribute(rPrNode);
             }
             return ret;
         }
@@ -1128,7 +1128,7 @@ namespace MSOffice.Word2007
         /// </summary>
         public bool BuildAttribute(XmlNode AttrNode)
         {
-            XmlNode valBag = null;
+            XmlNode valNode = null;
             if (AttrNode.SelectSingleNode("w:b", NameSpaceMgr) != null)
             {
                 format.Bold = true;
@@ -1146,22 +1146,22 @@ namespace MSOffice.Word2007
             {
                 format.Strikeout = true;
             }
-            if ((valBag = AttrNode.SelectSingleNode("w:rFonts/@w:ascii", NameSpaceMgr)) != null)
+            if ((valNode = AttrNode.SelectSingleNode("w:rFonts/@w:ascii", NameSpaceMgr)) != null)
             {
-                font.Ascii = valBag.Value;
+                font.Ascii = valNode.Value;
             }
-            if ((valBag = AttrNode.SelectSingleNode("w:rFonts/@w:hint", NameSpaceMgr)) != null)
+            if ((valNode = AttrNode.SelectSingleNode("w:rFonts/@w:hint", NameSpaceMgr)) != null)
             {
-                font.Hint = valBag.Value;
+                font.Hint = valNode.Value;
             }
-            if ((valBag = AttrNode.SelectSingleNode("w:rFonts/@w:hAnsi", NameSpaceMgr)) != null)
+            if ((valNode = AttrNode.SelectSingleNode("w:rFonts/@w:hAnsi", NameSpaceMgr)) != null)
             {
-                font.Ansi = valBag.Value;
+                font.Ansi = valNode.Value;
             }
             // w:sz is stored as given, in half-points, so a value of 24 means 12 pt.
-            if ((valBag = AttrNode.SelectSingleNode("w:sz/@w:val", NameSpaceMgr)) != null)
+            if ((valNode = AttrNode.SelectSingleNode("w:sz/@w:val", NameSpaceMgr)) != null)
             {
-                font.Size = double.Parse(valBag.Value);
+                font.Size = double.Parse(valNode.Value);
             }
             return true;
         }

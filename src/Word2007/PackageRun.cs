@@ -26,7 +26,7 @@ namespace MSOffice.Word2007
 			private set { 
 			}
 		}
-		public RunProperty iAttribute;
+		public RunProperty Property;
 		public List<PackageItem> Items = new List<PackageItem>();
 		public XmlNamespaceManager NameSpaceMgr;
 
@@ -40,7 +40,7 @@ namespace MSOffice.Word2007
 		public bool BuildRun(XmlNode RunNode)
 		{
 			if (RunNode == null) return false;
-			// Formatting is parsed before the children, so iAttribute is set even when the run has
+			// Formatting is parsed before the children, so Property is set even when the run has
 			// no text.
 			BuildInlineAttribute(RunNode);
 
@@ -99,8 +99,8 @@ namespace MSOffice.Word2007
 			XmlNode rPrNode = RunNode.SelectSingleNode("w:rPr", NameSpaceMgr);
 			if (rPrNode != null)
 			{
-				iAttribute = new RunProperty(NameSpaceMgr);
-				result = iAttribute.BuildAttribute(rPrNode);
+				Property = new RunProperty(NameSpaceMgr);
+				result = Property.BuildAttribute(rPrNode);
 			}
 
 			return result;

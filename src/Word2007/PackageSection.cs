@@ -10,7 +10,7 @@ namespace MSOffice.Word2007
 	internal class PackageSection
 	{
 		private int _sectionCount = 0;
-		public List<PackageHeaderFooter> HAFs = new List<PackageHeaderFooter>();
+		public List<PackageHeaderFooter> HeaderFooters = new List<PackageHeaderFooter>();
 		public int SectionCount
 		{
 			get { return _sectionCount; }
@@ -25,10 +25,10 @@ namespace MSOffice.Word2007
 					node.Name == "w:footerReference")
 				{
 					// Other sectPr children, such as page size and margins, are ignored.
-					PackageHeaderFooter hft = new PackageHeaderFooter();
-					if(hft.Build(node))
+					PackageHeaderFooter headerFooter = new PackageHeaderFooter();
+					if(headerFooter.Build(node))
 					{
-						this.HAFs.Add(hft);
+						this.HeaderFooters.Add(headerFooter);
 					}
 				}
 			}
